@@ -12,7 +12,8 @@ namespace Base.SerialCom
         Open,
         Close,
         Error,
-        None
+        None,
+        Invalid
     }
     public class MsgHeaderTypeDef
     {
