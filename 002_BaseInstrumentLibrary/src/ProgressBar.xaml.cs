@@ -294,5 +294,23 @@ namespace Base.InstrumentLibrary
         {
             return;
         }
+
+        /// <summary>
+        /// A user's toggle sets the play state that the replay loop reads; a change made by the
+        /// IsPlay setter is ignored.
+        /// </summary>
+        private void BtnPlay_CheckChange(object sender, RoutedEventArgs e)
+        {
+            if (IsSysUpdate)
+            {
+                return;
+            }
+            isPlay = BtnPlay.IsChecked == true;
+        }
+
+        private void ckIsMapFollow_Click(object sender, RoutedEventArgs e)
+        {
+            IsMapFollow = ckIsMapFollow.IsChecked == true;
+        }
     }
 }
