@@ -4,6 +4,13 @@ using System.Text;
 
 namespace QuaneRo.Pages
 {
+    public enum InitialCrcValue
+    {
+        Zeros = 0,
+        NonZero1 = 0xffff,
+        NonZero2 = 0x1D0F
+    }
+
     /// <summary>
     /// Table-driven, MSB-first CRC-16 with polynomial 0x1021 (4129); the start value comes from
     /// InitialCrcValue.

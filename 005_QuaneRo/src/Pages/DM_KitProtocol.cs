@@ -28,6 +28,18 @@ namespace QuaneRo.Pages
 
     }
 
+    /// <summary>
+    /// Demo-kit frame header: command id, payload length, board and IMU ids, CRC.
+    /// </summary>
+    public struct DMKitMsg
+    {
+        public UInt16 CmdId;
+        public UInt16 Len;
+        public UInt16 BoardId;
+        public UInt16 ImuId;
+        public UInt32 Crc;
+    }
+
     public struct DemoKitCmdMsgHead{
         public byte[] Head;
         public UInt16 Id;

@@ -202,8 +202,6 @@ namespace QuaneRo.Pages
         }
         /// <summary>
         /// Recreates the six CSV files with a header row, then appends queued rows until cancelled.
-        /// If the data folder is missing, setup fails, the method logs and returns, and the queues
-        /// are never drained.
         /// </summary>
         public void OnWriteFileTask()
         {
@@ -213,6 +211,7 @@ namespace QuaneRo.Pages
             string title = "Roll" + "," + "Pitch"+ "," + "Yaw"+ "," + "Acc_x"+ "," + "Acc_y"+ "," + "Acc_z"+ "," + "Gyro_x"+ "," + "Gyro_y"+ "," + "Gyro_z"+ "," + "imuUs"+ "," + "imuTemp";
             try
             {
+                Directory.CreateDirectory(path);
                 for (int i = 1; i <= 6; i++)
                 {
                     filename[i - 1] = path + "ImuData-" + m_DKInfo.bId.ToString() + "-" + i.ToString() + ".csv";

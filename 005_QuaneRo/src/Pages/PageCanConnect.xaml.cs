@@ -1,8 +1,3 @@
-using Base.BLL.CustomAttribute;
-using Base.BLL.Model;
-using Base.BLL.RegBLL;
-using Base.BLL.SerialBLL;
-using Base.BLL.SocketBLL;
 using Base.Helper;
 using Base.SerialCom;
 using System;

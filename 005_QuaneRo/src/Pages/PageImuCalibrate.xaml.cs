@@ -333,7 +333,7 @@ namespace QuaneRo.Pages
                 // 196 bytes before the CRC.
                 uint iset_time = (uint)(DateTime.Now.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
                 DateTime datetimer = DateTime.Now.ToUniversalTime();
-                if (com.State != SeralState.Opened)
+                if (com.State != SeralState.Open)
                 {
                     MessageBox.Show("串口未连接！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
@@ -427,7 +427,7 @@ namespace QuaneRo.Pages
             // Header-only frame: head, Id, Len 0, then a CRC over those bytes.
             ImuSetMsgHead frame = new ImuSetMsgHead();  //组合标定帧
 
-            if (com.State != SeralState.Opened)
+            if (com.State != SeralState.Open)
             {
                 MessageBox.Show("串口未连接！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;

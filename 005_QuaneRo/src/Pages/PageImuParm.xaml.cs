@@ -337,7 +337,7 @@ namespace QuaneRo.Pages
             {
                 return;
             }
-            if (com.State != SeralState.CONNECT)
+            if (com.State != SeralState.Open)
             {
                 MessageBox.Show("串口未连接！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;

@@ -35,7 +35,7 @@ namespace QuaneRo.GIS.MapProviders
         {
             get
             {
-                // Tiles use GCJ-02 coordinates, so positions must be GCJ-02 to line up.
+                // Tiles use GCJ-02 coordinates; this projection moves WGS-84 positions onto them.
                 return MercatorProjectionGCJ.Instance;
             }
         }

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace QuaneRo
+{
+    public partial class App : Application
+    {
+    }
+}
