@@ -532,6 +532,10 @@ namespace QuaneRo
                     case 258:
                         myPageImuParm.DecodeParameter(data);
                         break;
+                    case 9:
+                    case 264:
+                        myPageImuParm.DecodeParameter(data);
+                        break;
                     case 259:
                         break;
                     case 260:
@@ -577,7 +581,14 @@ namespace QuaneRo
             {
                 byte[] data = e.BufferData;
                 // Queued with BeginInvoke, so frames are decoded on the UI thread one after
-                // another.
+                // another. Device-parameter replies carry no message id; each of the two
+                // handlers keeps only the frames with its own reply markers.
+                if (e.MsgType == EvtMsgTypes.DevParm)
+                {
+                    this.Dispatcher.BeginInvoke(new ShowMsg(SetParmData), new object[] { data });
+                    this.Dispatcher.BeginInvoke(new ShowMsg(SetParmDataEx), new object[] { data });
+                    return;
+                }
                 this.Dispatcher.BeginInvoke(new ShowMsgEx(SetParmDataEx), new object[] { data, e.MsgID, e.BoardID, e.ImuID });
             }
             catch (Exception e1)
@@ -680,6 +691,7 @@ namespace QuaneRo
                 gnssSecond.Content = ndata.Gyro_y.ToString("f4");
                 txtSatellites.Content = ndata.Gyro_z.ToString("f4");
                 txtTemp.Content = ndata.imuTemp.ToString("f2");
+                AddMapRoute(Safe.ToDouble(ndata.Longitude), Safe.ToDouble(ndata.Latitude));
                 //图表显示
             }
             catch (Exception e1)
@@ -1866,9 +1878,9 @@ namespace QuaneRo
         {
             if (GridMap.Visibility != Visibility.Visible)
             {
-                // Opening the map empties the frame, and the lines below uncheck the other menu
-                // buttons.
-                this.frm1.Content = "";
+                // Opening the map shows the recorded-file list, where a NavData file is picked for
+                // ShowMap to replay; the lines below uncheck the other menu buttons.
+                MenuChange(myPageData);
                 GridMap.Visibility = Visibility.Visible;
                 MainPanel.Visibility = Visibility.Hidden;
                 btnMenu_Route.IsChecked = true;
@@ -2043,6 +2055,18 @@ namespace QuaneRo
         private void BtnMenu_Click(object sender, RoutedEventArgs e)
         {
             Menu.IsOpen = true;
+        }
+
+        private void BtnMenu_SoftSet_Click(object sender, RoutedEventArgs e)
+        {
+            Menu.IsOpen = false;
+            MenuChange(myPageSet);
+        }
+
+        private void BtnMenu_DevParm_Click(object sender, RoutedEventArgs e)
+        {
+            Menu.IsOpen = false;
+            MenuChange(myPageDevParm);
         }
 
         /// <summary>

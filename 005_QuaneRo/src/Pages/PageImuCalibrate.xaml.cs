@@ -67,7 +67,7 @@ namespace QuaneRo.Pages
         }
         private bool CalibrateFile()
         {
-            return true;
+            return OpenCalibrateFile();
         }
 
         /// <summary>

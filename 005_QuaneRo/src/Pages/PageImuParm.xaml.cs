@@ -453,12 +453,17 @@ namespace QuaneRo.Pages
 
         private void BT_ReadPara_Click(object sender, RoutedEventArgs e)
         {
-
+            SendByteMsg("BTN_BaudRateRead");
+            SendByteMsg("BTN_FrequencyRead");
+            SendByteMsg("BTN_ModeRead");
+            SendByteMsg("BTN_CoordinatesRead");
         }
 
         private void BT_SetParam_Click(object sender, RoutedEventArgs e)
         {
-
+            SendByteMsg("BTN_BaudRateWrite");
+            SendByteMsg("BTN_FrequencyWrite");
+            SendByteMsg("BTN_CoordinatesWrite");
         }
 
 
@@ -469,12 +474,12 @@ namespace QuaneRo.Pages
 
         private void BTN_CoordinatesRead_Click(object sender, RoutedEventArgs e)
         {
-
+            SendByteMsg((sender as Button).Name);
         }
 
         private void BTN_CoordinatesWrite_Click(object sender, RoutedEventArgs e)
         {
-
+            SendByteMsg((sender as Button).Name);
         }
 
 
