@@ -530,8 +530,6 @@ namespace QuaneRo
                         myPageImuParm.DecodeParameter(data);
                         break;
                     case 258:
-                        myPageImuParm.DecodeParameter(data);
-                        break;
                     case 9:
                     case 264:
                         myPageImuParm.DecodeParameter(data);
