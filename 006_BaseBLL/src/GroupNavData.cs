@@ -135,6 +135,8 @@ namespace Base.BLL
         private void DecodeImuFrame(byte[] f)
         {
             ushort id = BitConverter.ToUInt16(f, 2);
+            // An IMU frame carries no satellites; "0" also lets the temperature curve advance.
+            GpsSatelNum = "0";
             if (id == 513)
             {
                 imuTemp = BitConverter.ToSingle(f, 7);

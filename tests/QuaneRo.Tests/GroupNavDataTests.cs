@@ -55,6 +55,7 @@ namespace QuaneRo.Tests
             Assert.Equal(5, f512.Gyro_z);
             Assert.Equal(36.5, f512.imuTemp);
             Assert.Equal("", f512.Longitude);
+            Assert.Equal("0", f512.GpsSatelNum);
 
             // Id 2: the same fields one byte earlier (no status byte in front of them).
             byte[] p2 = TestFrames.Imu512Payload(7, v).Concat(new byte[] { 0 }).ToArray();
