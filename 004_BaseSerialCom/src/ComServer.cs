@@ -156,9 +156,7 @@ namespace Base.SerialCom
                     this.sp.BaudRate = this.BaudRate;
                     this.sp.StopBits = this.StopBits;
                     this.sp.DataBits = this.DataBits;
-                    // Parity is always forced to None here; the Parity property is stored but not
-                    // applied.
-                    this.sp.Parity = Parity.None;
+                    this.sp.Parity = this.Parity;
                     // 500 ms read timeout and a 64 KiB driver buffer, so bursts between
                     // DataReceived events are not lost.
                     this.sp.ReadTimeout = 500;

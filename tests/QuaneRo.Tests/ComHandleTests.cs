@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Ports;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Base.BLL;
@@ -198,12 +200,14 @@ namespace QuaneRo.Tests
         [Fact]
         public void OpeningAMissingPortFailsWithErrorAndClosingAnUnopenedPortReportsWait()
         {
-            var server = new ComServer { PortName = "/dev/quanero-no-such-port", BaudRate = 115200 };
+            var server = new ComServer { PortName = "/dev/quanero-no-such-port", BaudRate = 115200, Parity = Parity.Even };
             var states = new List<SeralState>();
             server.SendSerialEvent += e => states.Add(e.State);
 
             Assert.False(server.OpenPort());
             Assert.Equal(SeralState.Error, server.State);
+            var port = (SerialPort)typeof(ComServer).GetField("sp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            Assert.Equal(Parity.Even, port.Parity);
             Assert.True(server.ClosePort());
             Assert.Equal(new[] { SeralState.Error, SeralState.Wait }, states.ToArray());
         }
