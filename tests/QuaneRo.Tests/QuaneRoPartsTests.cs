@@ -10,10 +10,16 @@ namespace QuaneRo.Tests
     public class QuaneRoPartsTests
     {
         [Fact]
-        public void YmodemBlockCrcIsCrc16XmodemFromZero()
+        public void YmodemBlockCrcIsCrc16XmodemFromZeroAndAMissingFileListFailsTheUpdate()
         {
             var crc = new Crc16Ccitt(InitialCrcValue.Zeros);
             Assert.Equal(0x31C3, crc.ComputeChecksum(Encoding.ASCII.GetBytes("123456789")));
+
+            var ymodem = new Ymodem { PortName = "/dev/quanero-no-such-port", BaudRate = 115200 };
+            object result = null;
+            ymodem.DownloadResultEvent += (sender, e) => result = sender;
+            ymodem.YmodemUploadMoreFile();
+            Assert.Equal(false, result);
         }
 
         [Fact]

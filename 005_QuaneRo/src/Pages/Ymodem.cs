@@ -47,7 +47,8 @@ namespace QuaneRo.Pages
 
         public void YmodemUploadMoreFile()
         {
-            Upload(new[] { strFileName[0], strFileName[1], strFileName[2] });
+            // The files are read inside Upload's try, so a missing list fails like any other upload.
+            Upload(strFileName);
         }
 
         private void Upload(string[] files)
