@@ -160,7 +160,11 @@ namespace QuaneRo.GIS
                     else if (delCnt > lowerNum)
                         LineData2.AddRange(drawingList.GetRange(0, curIdx - delCnt));
                     else
-                        LineData2.AddRange(drawingList.GetRange(lowerNum - delCnt - 1, curIdx - lowerNum + 1));
+                    {
+                        // Line 2 starts one point before lowerNum to join line 1, but not before the first point.
+                        int start = Math.Max(lowerNum - delCnt - 1, 0);
+                        LineData2.AddRange(drawingList.GetRange(start, curIdx - delCnt - start));
+                    }
                 }
 
                 //上限
