@@ -21,6 +21,7 @@ namespace QuaneRo.Pages
         {
             InitializeComponent();
             demoKit.AddLog += AddLog;
+            demoKit.GetImuId += (boardId, imuId) => AddLog(string.Format("选择板卡{0} IMU{1}", boardId, imuId));
             demoKit.RecevieData = (msg, boardid, imuid) => comHandle.DecodeDemoKitImuMsg(msg, (UInt16)boardid, (UInt16)imuid);
         }
 
