@@ -1877,8 +1877,10 @@ namespace QuaneRo
             if (GridMap.Visibility != Visibility.Visible)
             {
                 // Opening the map shows the recorded-file list, where a NavData file is picked for
-                // ShowMap to replay; the lines below uncheck the other menu buttons.
-                MenuChange(myPageData);
+                // ShowMap to replay; the lines below uncheck the other menu buttons. The list is set
+                // directly, because MenuChange would remove it when it is already shown.
+                this.frm1.Content = myPageData;
+                myPageData.ParentWindow = this;
                 GridMap.Visibility = Visibility.Visible;
                 MainPanel.Visibility = Visibility.Hidden;
                 btnMenu_Route.IsChecked = true;
