@@ -176,9 +176,9 @@ namespace QuaneRo.Pages
             }
             // The counters are read from the decoder's static totals on every tick, whether or not
             // any frame arrived.
-            tb_ok_count.Text = ComHandle.GetSerialOkCount().ToString();
-            tb_error_count.Text = ComHandle.GetSerialErrorCount().ToString();
-            tb_crc_count.Text = ComHandle.GetSerialCrcCount().ToString();
+            tb_ok_count.Text = ComHandle.Can_Ok_Count.ToString();
+            tb_error_count.Text = ComHandle.Can_Error_Count.ToString();
+            tb_crc_count.Text = ComHandle.Can_Crc_Count.ToString();
         }
         /// <summary>
         /// Same steps as BT_open_Click, but it returns the result and leaves BT_open enabled.
