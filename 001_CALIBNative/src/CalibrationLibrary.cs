@@ -331,7 +331,7 @@ namespace CALIBNative
     /// input arguments to the MATLAB function.</param>
     /// M-Documentation:
     /// function [Acc_Th_UL Acc_Th_UL_RN]=get_acc_calibcanstant(IMU)
-    [MATLABSignature("get_acc_calibcanstant", 1, 3, 0)]
+    [MATLABSignature("get_acc_calibcanstant", 1, 2, 0)]
     protected void get_acc_calibcanstant(int numArgsOut, ref object[] argsOut, object[] argsIn, params object[] varArgsIn)
     {
         mcr.EvaluateFunctionForTypeSafeCall("get_acc_calibcanstant", numArgsOut, ref argsOut, argsIn, varArgsIn);
