@@ -118,8 +118,7 @@ namespace Base.SerialCom
         }
 
         /// <summary>
-        /// This overload skips the config load and never creates m_file, so ReceiveMsg logging
-        /// through m_file throws and is caught per read.
+        /// This overload skips the config load; it creates m_file so ReceiveMsg can log the data.
         /// </summary>
         public ComServer(string _portName, int _baudRate, StopBits _stopBits, int _dataBits, Parity _parity)
         {
@@ -129,6 +128,7 @@ namespace Base.SerialCom
             this.DataBits = _dataBits;
             this.Parity = _parity;
             this.Init();
+            this.m_file = new FileHelper();
         }
 
         private void Init()
