@@ -1154,11 +1154,12 @@ namespace Base.SerialCom
             try
             {
                 #region 2018 12 03修改内存溢出
-                // BeginInvoke runs the handler on a thread-pool thread, so this decoder never
-                // waits for the UI. A delegate with more than one subscriber throws on
-                // BeginInvoke, and that exception is logged here. Exceptions thrown inside the
-                // handler are not seen here.
-                OnNavDataReceived?.BeginInvoke(e, null, null);
+                // BeginInvoke runs each handler on a thread-pool thread, so this decoder never
+                // waits for the UI. A multicast delegate can't be begun as a whole, so each
+                // subscriber is begun on its own. Exceptions thrown inside a handler are not
+                // seen here.
+                foreach (SerialPortNavData handler in OnNavDataReceived?.GetInvocationList() ?? new Delegate[0])
+                    handler.BeginInvoke(e, null, null);
                 #endregion
             }
             catch (Exception ex)
