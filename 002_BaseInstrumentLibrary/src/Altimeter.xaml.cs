@@ -139,11 +139,11 @@ namespace Base.InstrumentLibrary
             // gives 1, and 10000 gives none. CellNum values above 3 fall through to "#0".
             if (IsAuto == true)
             {
-                if (dNum >= 10000)
+                if (Math.Abs(dNum) >= 10000)
                     INum = 3;
-                else if (dNum >= 1000)
+                else if (Math.Abs(dNum) >= 1000)
                     INum = 2;
-                else if (dNum >= 100)
+                else if (Math.Abs(dNum) >= 100)
                     INum = 1;
             }
             string strFormate = "#0";

@@ -61,9 +61,9 @@ namespace Base.InstrumentLibrary
             TickMarks = TickNum;
             Init();
 
-            // Toggles from the XAML default of visible, so the bar starts collapsed with only the
-            // show button visible.
-            BtnBarHide_Click(null, null);
+            // Sets, not toggles, so every load starts the bar collapsed with only the show button
+            // visible.
+            this.SetBarVisibility(IsShow: false);
         }
 
         public void Init()
