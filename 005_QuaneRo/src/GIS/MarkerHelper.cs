@@ -146,8 +146,8 @@ namespace QuaneRo.GIS
                 //下限
                 if (delCnt <= lowerNum)
                 {
-                    if (curIdx - delCnt >= lowerNum)
-                        LineData1.AddRange(drawingList.GetRange(0, lowerNum));
+                    if (curIdx >= lowerNum)
+                        LineData1.AddRange(drawingList.GetRange(0, lowerNum - delCnt));
                     else
                         LineData1.AddRange(drawingList.GetRange(0, (curIdx - delCnt)));
                 }
@@ -155,16 +155,15 @@ namespace QuaneRo.GIS
                 //上下限
                 if (delCnt <= upperNum && curIdx >= lowerNum)
                 {
-                    if (curIdx - delCnt >= upperNum)
-                        LineData2.AddRange(drawingList.GetRange(lowerNum - delCnt, upperNum - lowerNum));
+                    // Line 2 starts at point lowerNum to join line 1, but not before the first
+                    // point, and ends at point upperNum, where line 3 starts.
+                    int start = Math.Max(lowerNum - delCnt - 1, 0);
+                    if (curIdx >= upperNum)
+                        LineData2.AddRange(drawingList.GetRange(start, upperNum - delCnt - start));
                     else if (delCnt > lowerNum)
                         LineData2.AddRange(drawingList.GetRange(0, curIdx - delCnt));
                     else
-                    {
-                        // Line 2 starts one point before lowerNum to join line 1, but not before the first point.
-                        int start = Math.Max(lowerNum - delCnt - 1, 0);
                         LineData2.AddRange(drawingList.GetRange(start, curIdx - delCnt - start));
-                    }
                 }
 
                 //上限
