@@ -20,10 +20,10 @@ namespace QuaneRo
         #region ————————————变量定义 —————————————
         /// <summary>
         /// Entries must keep the "Hz" suffix, because btnSetRate cuts the text at 'H' and
-        /// ReceiveData selects by number plus "Hz". Positions 0..5 match GetRateByIndex and
+        /// ReceiveData selects by number plus "Hz". Positions 0..9 match GetRateByIndex and
         /// SetFreq.
         /// </summary>
-        List<string> RateList = new List<string>() { "1Hz", "10Hz", "20Hz", "25Hz", "50Hz", "100Hz" };
+        List<string> RateList = new List<string>() { "1Hz", "10Hz", "20Hz", "25Hz", "50Hz", "100Hz", "125Hz", "200Hz", "250Hz", "500Hz" };
 
         /// <summary>
         /// Position i is axis code i+1 on the wire, both when sending and in readback, so the order
@@ -113,13 +113,14 @@ namespace QuaneRo
                 DevicId.Visibility = Visibility.Collapsed;
             }
             // With IsFixNum off, binary frames go out at their own length instead of padded to 128
-            // bytes. This method only lowers the limit to 0; a later load with IsFixNum on does
-            // not restore 128.
+            // bytes; a later load with IsFixNum on restores 128.
             if (!Cfg.IsFixNum)
             {
                 // 不解码定长数据
                 iMax_PortMsg_Len = 0;
             }
+            else
+                iMax_PortMsg_Len = 128;
         }
 
 
@@ -179,8 +180,8 @@ namespace QuaneRo
         private void SendByteMsgEx(string btnName)
         {
             // Builds a text command "<command> <args>\r\n" and sends it over serial, or over CAN
-            // when the CAN box is checked. A case that builds no text sends nothing but still sets
-            // strSendCmd and starts the timer.
+            // when the CAN box is checked. A case that builds no text sends nothing and starts no
+            // timer; apply-all, which has no text command, sends its binary frame.
             if (string.IsNullOrEmpty(btnName))
                 return;
 
@@ -409,9 +410,8 @@ namespace QuaneRo
                             MessageBox.Show("参数【本地端口号】不可为空！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
-                        // Non-numeric text makes Convert.ToInt32 throw, ending in the catch below
-                        // with only a log entry. This check rejects only zero and negatives.
-                        if (Convert.ToInt32(strLocalPort) <= 0)
+                        // Non-numeric text reads as 0, so it is rejected with zero and negatives.
+                        if (Safe.ToInt(strLocalPort) <= 0)
                         {
                             MessageBox.Show("参数【本地端口号】有误,请检查！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
@@ -457,7 +457,7 @@ namespace QuaneRo
                             MessageBox.Show("参数【远程端口号】不可为空！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
-                        if (Convert.ToInt32(strRemotePort) <= 0)
+                        if (Safe.ToInt(strRemotePort) <= 0)
                         {
                             MessageBox.Show("参数【远程端口号】有误,请检查！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
@@ -627,6 +627,13 @@ namespace QuaneRo
                         ByteSend.AddRange(GetCoordinateByte());
                         ByteSend.AddRange(GetZeroTimeByte());
                         ByteSend.AddRange(GetBaseLengthByte());
+                        // Sent as SendByteMsg sends a frame: ended, zero-padded to
+                        // iMax_PortMsg_Len when shorter, and timed.
+                        ByteSend.Add(ComMsgTypes.MsgEnd);
+                        byte[] btAllParm = new byte[Math.Max(ByteSend.Count, iMax_PortMsg_Len)];
+                        ByteSend.CopyTo(btAllParm);
+                        com.SendMsg(btAllParm);
+                        StartTimer();
                         break;
                     case "btnSendF4":
                         str = ComMsgTypesEx.ReadAllParm + "\r\n";
@@ -690,7 +697,9 @@ namespace QuaneRo
                         str = ComMsgTypesEx.SetDevicPort + " " + str1 + "\r\n";
                         break;
                     case "btnProtocol":
-                        int nProtocol = cmbOutProtocol.SelectedIndex;
+                        // Protocols are 1-based on the wire; SetProtocolType subtracts 1 when
+                        // reading back.
+                        int nProtocol = cmbOutProtocol.SelectedIndex + 1;
                         str1 = nProtocol.ToString();
                         str = ComMsgTypesEx.SetTransfer + " " + str1 + "\r\n";
                         // The protocol index is written to DeviceConfig.ini before
@@ -741,12 +750,13 @@ namespace QuaneRo
                     }
                 }
                 strSendCmd = str;
-                StartTimer();
+                if (str.Length > 0)
+                    StartTimer();
             }
             catch (Exception ex)
             {
                 // Failures here are only written to the log and the user gets no message. This
-                // includes Convert.ToInt32 on the port boxes and the Substring on an empty rate.
+                // includes the Substring on an empty rate.
                 FileHelper file = new FileHelper();
                 file.log("给串口写入数据SendMsgByte错误：" + ex.ToString(), "SendMsgByte");
             }
@@ -1283,7 +1293,7 @@ namespace QuaneRo
                     //Parm1
                     UInt16 freqVal = BitConverter.ToUInt16(recvMsg, 4);
                     // Selection is by text, so the value must match a RateList entry exactly. 100
-                    // becomes "100Hz", while a rate such as 125 finds no matching item.
+                    // becomes "100Hz", while a rate such as 75 finds no matching item.
                     if (cmbRate.Items.Count > 0)
                     {
                         cmbRate.SelectedValue = freqVal.ToString() + "Hz";
