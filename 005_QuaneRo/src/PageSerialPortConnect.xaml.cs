@@ -359,7 +359,7 @@ namespace QuaneRo
         {
             if (m_bShowLog)
             {
-                concurrentQueue.Enqueue(DateTime.Now.ToString("hh:mm:ss.fff") + " " + msg);
+                concurrentQueue.Enqueue(DateTime.Now.ToString("HH:mm:ss.fff") + " " + msg);
             }
         }
 
@@ -556,13 +556,22 @@ namespace QuaneRo
             else
             {
                 // Space-separated hex bytes: "01 a5 FF" sends 0x01, 0xA5, 0xFF. A token that is
-                // not hex or is above FF throws before anything is sent. Empty text sends an empty
-                // array.
+                // not hex or is above FF is reported and nothing is sent. Empty text sends an
+                // empty array.
                 string[] values = tbSendCmd.Text.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 List<byte> buf = new List<byte>();
                 foreach (var str in values)
                 {
-                    byte number = Convert.ToByte(str, 16);
+                    byte number;
+                    try
+                    {
+                        number = Convert.ToByte(str, 16);
+                    }
+                    catch (Exception)
+                    {
+                        MessageBox.Show("十六进制数据【" + str + "】有误，请检查！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        return;
+                    }
                     buf.Add(number);
                 }
                 coms.SendMsg(buf.ToArray());
@@ -583,6 +592,12 @@ namespace QuaneRo
 
         private void btnStart_Click(object sender, RoutedEventArgs e)
         {
+            // With the port closed nothing is sent, so the button keeps its text.
+            if (coms.State != SeralState.Open)
+            {
+                MessageBox.Show("串口未连接！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             // The state query goes out first, and the UI thread then blocks 200 ms so the two
             // frames are not sent back to back.
             GetSysState();
