@@ -65,16 +65,30 @@ namespace QuaneRo.Pages
         {
             ImuSetMsgHead head = new ImuSetMsgHead();
             UInt32 val = 0;
+            List<byte> paras = new List<byte>();
 
-            // Parsed as hex, with an optional "0x" prefix. Empty or non-hex text throws
-            // FormatException, and values above 0xFFFF throw OverflowException; neither is caught
-            // here.
-            head.Id = Convert.ToUInt16(tb_CmdId.Text, 16);
-            if (tb_Para1.Text.Length > 0)
+            try
             {
-                // Parsed as decimal. Empty text leaves val at 0, while a minus sign or non-digit
-                // text throws.
-                val = Convert.ToUInt32(tb_Para1.Text);
+                // Parsed as hex, with an optional "0x" prefix. Empty or non-hex text and values
+                // above 0xFFFF are reported, and the previous frame is kept.
+                head.Id = Convert.ToUInt16(tb_CmdId.Text, 16);
+                if (tb_Para1.Text.Length > 0)
+                {
+                    // Parsed as decimal. Empty text leaves val at 0, while a minus sign or
+                    // non-digit text is reported.
+                    val = Convert.ToUInt32(tb_Para1.Text);
+                }
+                // A custom command also carries parameters 2, 4, 5 and 6, each a decimal UInt32.
+                if (strCurCmd == "BT_customize")
+                {
+                    foreach (TextBox para in new[] { tb_Para2, tb_Para4, tb_Para5, tb_Para6 })
+                        paras.AddRange(BitConverter.GetBytes(Convert.ToUInt32(para.Text)));
+                }
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("指令ID或参数有误，请检查！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
 
             // msg is reused, so it is cleared before each rebuild. The layout is Head, Id, Len, an
@@ -133,13 +147,22 @@ namespace QuaneRo.Pages
                     msg.AddRange(BitConverter.GetBytes(head.Len));
                     break;
                 case "BT_getcoordinates":
+                case "BT_readpara":
                     head.Len = 0;
                     msg.AddRange(BitConverter.GetBytes(head.Len));
                     break;
                 case "BT_setcoordinates":
+                case "BT_setimucoordinate":
                     head.Len = 4;
                     msg.AddRange(BitConverter.GetBytes(head.Len));
                     msg.AddRange(BitConverter.GetBytes(val));
+                    break;
+                case "BT_customize":
+                    // Parameter 1, then parameters 2, 4, 5 and 6.
+                    head.Len = (UInt16)(4 + paras.Count);
+                    msg.AddRange(BitConverter.GetBytes(head.Len));
+                    msg.AddRange(BitConverter.GetBytes(val));
+                    msg.AddRange(paras);
                     break;
                 // An empty or unlisted strCurCmd writes no length field, leaving a frame of
                 // header, ID and CRC only.
