@@ -196,8 +196,8 @@ namespace QuaneRo.Pages
         /// <summary>
         /// Reply layout: id at bytes 2-3, result flag at byte 4, length at 5-6, value at 7-10, and
         /// a CRC32 in the last four bytes. Every handled id reads the value, so a frame needs at
-        /// least 11 bytes. An IndexOutOfRangeException is swallowed and the method still returns
-        /// true.
+        /// least 11 bytes. A frame whose CRC does not match, or that is too short, changes nothing
+        /// and gives false.
         /// </summary>
         public bool DecodeParameter(Byte[] data)
         {
@@ -206,6 +206,8 @@ namespace QuaneRo.Pages
                 UInt32 msgCrc = BitConverter.ToUInt32(data, data.Length - 4);
                 // The CRC covers every byte except the trailing four.
                 UInt32 msgCrcComp = Safe.crc_crc32(1, data, (UInt32)(data.Length - 4));
+                if (msgCrc != msgCrcComp)
+                    return false;
 
                 UInt16 msgID;
                 UInt16 len;
@@ -306,8 +308,9 @@ namespace QuaneRo.Pages
                 }
 
             }
-            catch (IndexOutOfRangeException)
+            catch (Exception)
             {
+                return false;
             }
 
 
