@@ -87,8 +87,8 @@ namespace QuaneRo.Pages
                         {
                             LV_log.Items.Clear();
                         }
-                        // "hh" is the 12-hour clock with no AM/PM marker.
-                        LV_log.Items.Add(DateTime.Now.ToString("hh:mm:ss") + " " + msg);
+                        // "HH" is the 24-hour clock.
+                        LV_log.Items.Add(DateTime.Now.ToString("HH:mm:ss") + " " + msg);
 
                         object selectedItem = LV_log.Items[LV_log.Items.Count - 1];
                         LV_log.ScrollIntoView(selectedItem);
@@ -176,7 +176,17 @@ namespace QuaneRo.Pages
                         Directory.Delete(filepath + "\\temp", true);
                         Directory.CreateDirectory(filepath + "\\temp");
                     }
-                    System.IO.Compression.ZipFile.ExtractToDirectory(openFileDlg.FileName, filepath + "\\temp");
+                    // A file that is not a readable zip is refused like one without the three files.
+                    try
+                    {
+                        System.IO.Compression.ZipFile.ExtractToDirectory(openFileDlg.FileName, filepath + "\\temp");
+                    }
+                    catch (Exception)
+                    {
+                        tbFileName.Text = "";
+                        MessageBox.Show("选择的压缩包文件不符合要求,请重新选择!");
+                        return;
+                    }
 
                     //判断如果文件不存直接退出
                     if (!System.IO.File.Exists(filepath + "\\temp\\sf.bin")
@@ -279,7 +289,8 @@ namespace QuaneRo.Pages
                     }
                     catch (Exception)
                     {
-
+                        // A failing port still lets the four seconds run out.
+                        end = DateTime.Now;
                     }
 
 
@@ -307,6 +318,7 @@ namespace QuaneRo.Pages
                     catch
                     {
                         System.Windows.Forms.MessageBox.Show("端口错误，请检查串口是否被占用");
+                        btOta.Content = "开始升级";
                         return;
                     }
                     //发送升级命令
