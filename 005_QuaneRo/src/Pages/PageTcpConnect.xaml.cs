@@ -139,10 +139,10 @@ namespace QuaneRo.Pages
         /// <param name="msg"></param>
         public void AddLog(string msg)
         {
-            // With logging switched off, messages are dropped, not held back. "hh" is a 12-hour
-            // clock with no AM/PM marker.
+            // With logging switched off, messages are dropped, not held back. "HH" is the 24-hour
+            // clock.
             if (m_bShowLog)
-                concurrentQueue.Enqueue(DateTime.Now.ToString("hh:mm:ss") + " " + msg);
+                concurrentQueue.Enqueue(DateTime.Now.ToString("HH:mm:ss") + " " + msg);
         }
 
         /// <summary>
@@ -217,10 +217,18 @@ namespace QuaneRo.Pages
                         {
                             // Readable with nothing available means the peer closed the
                             // connection. The timeout is 50 microseconds.
-                            if (m_tcpclient.Client.Poll(50, SelectMode.SelectRead) && (m_tcpclient.Client.Available == 0))
+                            try
                             {
-                                m_bdisconnect = true;
-                                AddLog("与服务器端断开...");
+                                if (m_tcpclient.Client.Poll(50, SelectMode.SelectRead) && (m_tcpclient.Client.Available == 0))
+                                {
+                                    m_bdisconnect = true;
+                                    AddLog("与服务器端断开...");
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                // A disconnect closed the client after the loop's check; the read
+                                // below fails the same way and the loop ends.
                             }
 
                             //尝试重连服务端
@@ -335,6 +343,9 @@ namespace QuaneRo.Pages
                 m_tcpserver = new TcpListener(IP, Convert.ToInt32(TB_PORT.Text));
                 m_tcpserver.Start();
                 AddLog("服务器端开启成功!");
+                // The thread keeps the listener it was started with, even when a later click
+                // replaces m_tcpserver.
+                TcpListener server = m_tcpserver;
 
                 //接收数据
                 Thread recvThread = new Thread(() =>
@@ -342,7 +353,7 @@ namespace QuaneRo.Pages
                     byte[] recvbytes = new byte[2048];//用来表示接收到的字节信息
                     // Blocks this thread until the first client connects; only one client is
                     // served at a time.
-                    TcpClient m_stream = m_tcpserver.AcceptTcpClient();
+                    TcpClient m_stream = server.AcceptTcpClient();
                     AddLog("客户端:" + m_stream.Client.RemoteEndPoint.ToString() + "已连接！");
                     while (true)
                     {
@@ -351,7 +362,8 @@ namespace QuaneRo.Pages
                             if (m_stream.Client.Poll(50, SelectMode.SelectRead) && (m_stream.Client.Available == 0))
                             {
                                 AddLog("客户端:" + m_stream.Client.RemoteEndPoint.ToString() + "已断开！");
-                                m_stream = m_tcpserver.AcceptTcpClient();
+                                m_stream.Close();
+                                m_stream = server.AcceptTcpClient();
                                 AddLog("客户端:" + m_stream.Client.RemoteEndPoint.ToString() + "已连接！");
                             }
                             int recvnum = m_stream.GetStream().Read(recvbytes, 0, recvbytes.Length);
@@ -360,7 +372,7 @@ namespace QuaneRo.Pages
                             {
                                 // This path only logs; bytes are not passed to the decoder. Time
                                 // stamps here have tenths of a second.
-                                string hex = BitConverter.ToString(Encoding.UTF8.GetBytes(msg)).Replace("-", ",");
+                                string hex = BitConverter.ToString(recvbytes, 0, recvnum).Replace("-", ",");
                                 AddLog("recv-->" + hex);
                                 m_file.log(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.f,") + hex, "tcprecv");
                             }
@@ -369,7 +381,8 @@ namespace QuaneRo.Pages
                         catch
                         {
                             // Any error drops the current client and waits for the next one.
-                            m_stream = m_tcpserver.AcceptTcpClient();
+                            m_stream.Close();
+                            m_stream = server.AcceptTcpClient();
                         }
                     }
                 });
@@ -394,7 +407,15 @@ namespace QuaneRo.Pages
         private void BT_UDP_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // Binds the port on all local interfaces; the IP box is not used for UDP.
-            udpClient = new UdpClient(Convert.ToInt32(TB_PORT.Text));
+            try
+            {
+                udpClient = new UdpClient(Convert.ToInt32(TB_PORT.Text));
+            }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show(ex.Message);
+                return;
+            }
             IPEndPoint remoteIpEndPoint = new IPEndPoint(IPAddress.Any, Convert.ToInt32(TB_PORT.Text));
             m_bUdpDisconnect = false;
             BT_UDP.IsEnabled = false;
@@ -435,10 +456,14 @@ namespace QuaneRo.Pages
                     catch (Exception ex)
                     {
                         // Closing from Button_Click makes Receive throw and lands here; the loop
-                        // then exits because m_bUdpDisconnect is already set.
+                        // then exits because m_bUdpDisconnect is already set. Any other error is
+                        // logged and receiving goes on.
                         AddLog(ex.Message);
-                        udpClient.Close();
-                        udpClient.Dispose();
+                        if (m_bUdpDisconnect)
+                        {
+                            udpClient.Close();
+                            udpClient.Dispose();
+                        }
                     }
                 }
             });
