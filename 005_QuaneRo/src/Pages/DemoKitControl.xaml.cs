@@ -106,8 +106,8 @@ namespace QuaneRo.Pages
         private Task RefreshState;
 
         /// <summary>
-        /// Cleared only in StartServer, so board info is requested once per server start and not
-        /// again after a reconnect.
+        /// Cleared in StartServer and when a board reconnects, so board info is requested, and
+        /// output switched on, once per connection.
         /// </summary>
         private bool m_bGetDemoKitInfo;
 
@@ -507,7 +507,9 @@ namespace QuaneRo.Pages
                                     // m_bthread while disconnected.
                                     if ((m_tcpserver.Pending()))
                                     {
+                                        client.Close();
                                         client = m_tcpserver.AcceptTcpClient();
+                                        m_bGetDemoKitInfo = false;
                                         AddLog("客户端:" + client.Client.RemoteEndPoint.ToString() + "已连接！");
                                         m_bConnected = true;
                                         m_DKInfo.bOnLine = 1;
@@ -582,6 +584,8 @@ namespace QuaneRo.Pages
                 AddLog(ex.Message);
                 AddLog("开启服务端失败!");
                 m_tcpserver.Stop();
+                // The writer started above ends with the failed start.
+                cts.Cancel();
                 return false;
             }
             return true;
@@ -608,6 +612,7 @@ namespace QuaneRo.Pages
                         client.Close();
                         client.Dispose();
                         client = null;
+                        m_clientstream = null;
                     }
 
                 }
@@ -716,6 +721,9 @@ namespace QuaneRo.Pages
                         }
                         else
                         {
+                            // Bytes before the head belong to no frame and are dropped.
+                            BufList.RemoveRange(0, i);
+                            i = 0;
                             // A head was found but its 10-byte header is incomplete, so the loop
                             // waits for more bytes.
                             if ((i + DemoKitByteLength) > BufList.Count)
