@@ -154,7 +154,7 @@ namespace QuaneRo.Pages
 
         public void AddLog(string msg)
         {
-            concurrentQueue.Enqueue(DateTime.Now.ToString("hh:mm:ss") + " " + msg);
+            concurrentQueue.Enqueue(DateTime.Now.ToString("HH:mm:ss") + " " + msg);
         }
         /// <summary>
         /// Runs on the UI thread once per second. AddLog can be called from any thread because
@@ -257,7 +257,12 @@ namespace QuaneRo.Pages
                 // The combo indices go straight into these arrays, so kUSBCANFDAbit and
                 // kUSBCANFDDbit must keep the same order and length as zcyratelist and
                 // sjyratelist. The default index 2 gives 500000 and 2000000.
-                setFdBaudrate(kUSBCANFDAbit[CB_rate1.SelectedIndex], kUSBCANFDDbit[CB_rate2.SelectedIndex]);
+                if (false == setFdBaudrate(kUSBCANFDAbit[CB_rate1.SelectedIndex], kUSBCANFDDbit[CB_rate2.SelectedIndex]))
+                {
+                    AddLog("设置波特率失败！");
+                    System.Windows.Forms.MessageBox.Show("设置波特率失败", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return false;
+                }
             }
 
             ZCAN_CHANNEL_INIT_CONFIG config = new ZCAN_CHANNEL_INIT_CONFIG();
@@ -324,7 +329,12 @@ namespace QuaneRo.Pages
                 string path = "0/set_device_recv_merge";
                 string value = "0";
                 Method.ZCAN_SetValue(device_handle_, path, Encoding.ASCII.GetBytes(value));
-                setFdBaudrate(kUSBCANFDAbit[CB_rate1.SelectedIndex], kUSBCANFDDbit[CB_rate2.SelectedIndex]);
+                if (false == setFdBaudrate(kUSBCANFDAbit[CB_rate1.SelectedIndex], kUSBCANFDDbit[CB_rate2.SelectedIndex]))
+                {
+                    AddLog("设置波特率失败！");
+                    System.Windows.Forms.MessageBox.Show("设置波特率失败", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return;
+                }
             }
 
             ZCAN_CHANNEL_INIT_CONFIG config = new ZCAN_CHANNEL_INIT_CONFIG();
@@ -719,7 +729,7 @@ namespace QuaneRo.Pages
         }
         public bool SendFile(string strName)
         {
-            BinaryReader br;
+            BinaryReader br = null;
             BinaryWriter bw;
             long nLen = 0;
             System.UInt32 id = 1280;
@@ -737,8 +747,11 @@ namespace QuaneRo.Pages
                 bw = new BinaryWriter(new FileStream(System.IO.Path.GetDirectoryName(strName) + "\\" + name + "_副本" + System.IO.Path.GetExtension(strName), FileMode.Create));
 
             }
-            catch (IOException e)
+            catch (Exception e)
             {
+                // Covers a copy that may not be written as well as I/O errors; an opened source is
+                // closed again.
+                br?.Close();
                 System.Windows.Forms.MessageBox.Show(e.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
@@ -778,6 +791,8 @@ namespace QuaneRo.Pages
                     System.Windows.Forms.MessageBox.Show("发送数据失败", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     AddLog("发送数据失败!");
                     AddErr();
+                    br.Close();
+                    bw.Close();
                     return false;
                 }
 
@@ -808,6 +823,8 @@ namespace QuaneRo.Pages
                         System.Windows.Forms.MessageBox.Show("发送数据失败", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         AddLog("发送数据失败!");
                         AddErr();
+                        br.Close();
+                        bw.Close();
                         return false;
                     }
 
@@ -837,6 +854,8 @@ namespace QuaneRo.Pages
                         System.Windows.Forms.MessageBox.Show("发送数据失败", "提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         AddLog("发送数据失败!");
                         AddErr();
+                        br.Close();
+                        bw.Close();
                         return false;
                     }
 
