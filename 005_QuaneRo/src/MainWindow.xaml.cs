@@ -304,9 +304,8 @@ namespace QuaneRo
         /// </summary>
         private void mySlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         { 
-            // Slider values outside MinZoom..MaxZoom, with the upper bound exclusive, are not
-            // applied.
-            if (mySlider.Value >= MainMap.MinZoom && mySlider.Value < MainMap.MaxZoom)
+            // Only slider values from MinZoom to MaxZoom, both included, are applied.
+            if (mySlider.Value >= MainMap.MinZoom && mySlider.Value <= MainMap.MaxZoom)
             {
                 MainMap.Zoom = mySlider.Value;
             }
@@ -847,7 +846,7 @@ namespace QuaneRo
                         }
                         var str = sr.ReadLine();
                         idx++;
-                        if (idx == 0 || string.IsNullOrWhiteSpace(str) || idx % pointNum != 1)//跳过第一行和 空行和最大点数的倍数
+                        if (idx == 0 || string.IsNullOrWhiteSpace(str) || idx % pointNum != 1 % pointNum)//跳过第一行和 空行和最大点数的倍数
                             continue;
                         var arrStr = str.Split(',');
                         // A usable line has at least 12 comma-separated fields. Column 9 is
@@ -903,6 +902,8 @@ namespace QuaneRo
             }
             catch (Exception e1)
             { 
+                // ShowMap reports the failure.
+                throw;
             }
             finally
             {
@@ -1761,10 +1762,11 @@ namespace QuaneRo
             // Signals are added without X values, so X is the sample index, and rounding the mouse
             // X picks the nearest sample.
             int idx = (int)Math.Round(mouseX, 0);
-            // No popup appears left of the first sample or right of the latest one. Temperature
-            // and baseline are bounded by their own counters.
-            if (idx < 0 || idx > numIndex || (((FrameworkElement)myPlot).Name == "wpfPlot41" && idx > numIndex_41)
-                                          || (((FrameworkElement)myPlot).Name == "wpfPlot43" && idx > numIndex_46))
+            // Samples enter the 1000-point buffers at the right end, so n samples fill slots
+            // 1000 - n to 999. No popup appears left of the first sample or right of the latest
+            // one. Temperature and baseline are bounded by their own counters.
+            if (idx < 0 || idx > 999 || idx < 1000 - numIndex || (((FrameworkElement)myPlot).Name == "wpfPlot41" && idx < 1000 - numIndex_41)
+                                          || (((FrameworkElement)myPlot).Name == "wpfPlot43" && idx < 1000 - numIndex_46))
             {
                 PlotPop1.IsOpen = false;
                 myPopupTxt1.Text = idx.ToString();
@@ -1933,11 +1935,11 @@ namespace QuaneRo
             // Every menu button not tied to p is unchecked, and p null unchecks them all.
             if ((object)p != (object)this.myPageConnect)
                 this.btnMenu_Connect.IsChecked = false;
-            if ((object)p != (object)this.myPageDevParm)
+            if ((object)p != (object)this.myPageImuCmdTool)
                 this.btnMenu_Param.IsChecked = false;
             if ((object)p != (object)this.myPageData)
                 this.btnMenu_OTA.IsChecked = false;
-            if ((object)p != (object)this.myPageSet)
+            if ((object)p != (object)this.myPageImuParm)
                 this.btnMenu_Set.IsChecked = false;
             if ((object)p != (object)this.myPageAbout)
                 this.btnMenu_addr.IsChecked = false;

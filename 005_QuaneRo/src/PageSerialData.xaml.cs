@@ -39,14 +39,16 @@ namespace QuaneRo
                 // Cleared first so a missing folder or a failed read leaves an empty list, not a
                 // stale one.
                 this.DataFileList.ItemsSource = null;
-                // "Data" is relative, so it resolves against the process's current directory.
-                if (!Directory.Exists("Data"))
+                // The recordings folder under the program's base directory, where FileHelper
+                // writes them, whatever the current directory.
+                string dataDir = Safe.GetMapPath("\\Data\\");
+                if (!Directory.Exists(dataDir))
                 {
                     return;
                 }
 
                 List<FileInfo> arrayFileInfo = new List<FileInfo>();
-                var files = Directory.GetFiles("Data", "NavData-*");
+                var files = Directory.GetFiles(dataDir, "NavData-*");
                 // Reverses whatever order Directory.GetFiles returns, which .NET does not
                 // guarantee to be sorted; newest-first holds only when that order is ascending by
                 // name.
@@ -112,8 +114,9 @@ namespace QuaneRo
 
                 ParentWindow.ShowMap(fileInfo);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Windows.MessageBox.Show("显示轨迹异常：" + ex.Message, "异常提示", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
     }
