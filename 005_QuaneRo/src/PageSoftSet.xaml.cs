@@ -53,9 +53,9 @@ namespace QuaneRo
 
 
                 // The success message appears only when CellNum reads back equal to the requested
-                // index. A setter that rejects or changes the value produces no message, and any
-                // exception is swallowed.
-                if (_parentWin.MyAltimeter.CellNum == setVal)
+                // index. Without a parent window, or with a setter that rejects or changes the
+                // value, no message appears.
+                if (_parentWin?.MyAltimeter.CellNum == setVal)
                 {
                     MessageBox.Show("设置成功", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
@@ -116,7 +116,7 @@ namespace QuaneRo
                 if (sysCfg.SaveConfig())
                 {
                     // The colour bar is only reloaded after the save succeeds.
-                    _parentWin.ReloadColorBar();
+                    _parentWin?.ReloadColorBar();
                     MessageBox.Show("配置已保存", "系统提示", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
                 else
