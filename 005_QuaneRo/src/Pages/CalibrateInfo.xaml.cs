@@ -102,9 +102,9 @@ namespace QuaneRo.Pages
                     tb_scale_gyrz.Text = imuCalibratePayLoad.scale_gyrz.ToString();
 
                     // The timestamp is taken as seconds since the Unix epoch and shown in local
-                    // time.
-                    DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-                    startTime = startTime.AddSeconds(timestamp);
+                    // time, with the zone offset in force at that moment.
+                    DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                    startTime = startTime.AddSeconds(timestamp).ToLocalTime();
                     lbTime.Content = string.Format("最后一次标定的时间: {0}", startTime); ;
                     // Only the value 1 counts as calibrated.
                     lbIsCalibrate.Content = isCalibrate == 1 ? "是否标定: 是" : "是否标定: 否";

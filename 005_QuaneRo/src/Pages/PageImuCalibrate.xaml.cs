@@ -418,8 +418,11 @@ namespace QuaneRo.Pages
                 // DecodeParameter.
                 WriteFlash();
             }
-            catch (Exception )
-            { }
+            catch (Exception ex)
+            {
+                // An empty or non-numeric box stops the write before anything is sent.
+                MessageBox.Show("参数有误，请检查！" + ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
         }
         private void BT_readpara_Click(object sender, RoutedEventArgs e)
         {
@@ -620,11 +623,11 @@ namespace QuaneRo.Pages
                     tb_rotation_gyrzy.Text = payload.rotation_gyrzy.ToString();
                     tb_scale_gyrz.Text = payload.scale_gyrz.ToString();
 
-                    // The epoch is converted to local time before the seconds are added, so the
-                    // label shows local time; e.g. iset_time 3600 shows one hour after the epoch
-                    // in the local zone.
-                    DateTime date_t = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)); //当地时区时间
-                    date_t = date_t.AddSeconds(iset_time);   //转换为时间格式：2019年11月9日 8:50:09
+                    // The seconds are added to the UTC epoch and the result converted to local
+                    // time, with the zone offset in force at that moment; e.g. iset_time 3600
+                    // shows one hour after the epoch in the local zone.
+                    DateTime date_t = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                    date_t = date_t.AddSeconds(iset_time).ToLocalTime();   //转换为当地时区时间：2019年11月9日 8:50:09
                  
                     lbTime.Content = string.Format("最后一次标定的时间: {0}", date_t);
                     // Only a flag byte of exactly 1 shows "是"; any other value shows "否".
