@@ -196,7 +196,7 @@ namespace Base.Helper
                     Boolean isAppend = File.Exists(fullPath);
                     // Encoding.Default is the system ANSI code page, so the files are read back
                     // correctly only on machines with the same code page.
-                    using (StreamWriter sw = isAppend ? new StreamWriter(fullPath, true, Encoding.Default) : new StreamWriter(fullPath, false, Encoding.Default))
+                    using (StreamWriter sw = new StreamWriter(fullPath, isAppend, Encoding.Default))
                     {
                         if (isAppend == false && AddHeaderType > 0)
                         {
@@ -267,7 +267,7 @@ namespace Base.Helper
                         Directory.CreateDirectory(directoryPath);
                     }
                     Boolean isAppend = File.Exists(fullPath);
-                    using (StreamWriter sw = isAppend ? new StreamWriter(fullPath, true, Encoding.Default) : new StreamWriter(fullPath, false, Encoding.Default))
+                    using (StreamWriter sw = new StreamWriter(fullPath, isAppend, Encoding.Default))
                     {
                         if (isAppend == false && AddHeaderType > 0)
                         {

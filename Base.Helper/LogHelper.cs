@@ -81,7 +81,7 @@ namespace Base.Helper
         /// The operator channel logs at Info level, so its configuration must enable Info or these
         /// messages are dropped.
         /// </summary>
-        public static void WriteLogOperatror(string info)
+        public static void WriteLogOperator(string info)
         {
             if (log_operator.IsInfoEnabled)
             {
