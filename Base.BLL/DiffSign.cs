@@ -81,7 +81,7 @@ using System.Collections.Generic;
              // An unknown code yields an empty string instead of null, so callers cannot tell
              // "unknown" from an empty name.
              DiffType dt = Value(index);
-             if ((dt == null)) {
+             if (dt == null) {
                  return "";
              }
              return dt.TypeName;
@@ -89,7 +89,7 @@ using System.Collections.Generic;
          //获得值
          public string GetValue(int index) {
              DiffType dt = Value(index);
-             if ((dt == null)) {
+             if (dt == null) {
                  return "";
              }
              // Returns "name,note" without the code, e.g. code 17 gives "PSRDIFF,伪距差分定位".
@@ -97,7 +97,7 @@ using System.Collections.Generic;
          }
          public string GetValString(int index) {
              DiffType dt = Value(index);
-             if ((dt == null)) {
+             if (dt == null) {
                  return "";
              }
              // Returns "code,name,note", e.g. "17,PSRDIFF,伪距差分定位".
@@ -106,11 +106,11 @@ using System.Collections.Generic;
          //取值
          public DiffType Value(int index) {
              // Returns the first entry with this code, or null when none matches.
-             return DiffSignList.Find((System.Predicate<DiffType>)(o => o.Id == index));
+             return DiffSignList.Find(o => o.Id == index);
          }
          public DiffType Value(string name) {
              // Name match is exact and case-sensitive; returns null when no entry matches.
-             return DiffSignList.Find((System.Predicate<DiffType>)(o => o.TypeName == name));
+             return DiffSignList.Find(o => o.TypeName == name);
          }
      }
  }

@@ -37,7 +37,7 @@ namespace Base.BLL
         #endregion
         #region "配置项"
         public int WinRefreshInterval = 200;
-        public int CaveMaxPoint = 1000;
+        public int CurveMaxPoint = 1000;
         public int MapRefreshInterval = 200;
         public int MapReplayInterval = 200;
         public int MapReplayPointNum = 200;
@@ -82,7 +82,7 @@ namespace Base.BLL
                 if (arrStr.Length < 18) return false;
                 AltiType = Safe.ToInt(arrStr[0]);
                 WinRefreshInterval = Safe.ToInt(arrStr[1]);
-                CaveMaxPoint = Safe.ToInt(arrStr[2]);
+                CurveMaxPoint = Safe.ToInt(arrStr[2]);
                 MapRefreshInterval = Safe.ToInt(arrStr[3]);
                 MapReplayInterval = Safe.ToInt(arrStr[4]);
                 MapReplayType = Safe.ToInt(arrStr[5]);
@@ -100,7 +100,7 @@ namespace Base.BLL
                 MapLineDashStyle3 = arrStr[17];
                 // Only the exact lowercase text "true" sets this. Anything else, including "True",
                 // gives false.
-                IsFixNum = arrStr[18] == "true" ? true : false;
+                IsFixNum = arrStr[18] == "true";
                 if (arrStr[arrStr.Length - 1] == "DEBUG")
                 {
                     IsDebugMode = true;
@@ -128,7 +128,7 @@ namespace Base.BLL
             var strBuilder = new StringBuilder();
             strBuilder.AppendLine(AltiType.ToString());
             strBuilder.AppendLine(WinRefreshInterval.ToString());
-            strBuilder.AppendLine(CaveMaxPoint.ToString());
+            strBuilder.AppendLine(CurveMaxPoint.ToString());
             strBuilder.AppendLine(MapRefreshInterval.ToString());
             strBuilder.AppendLine(MapReplayInterval.ToString());
             strBuilder.AppendLine(MapReplayType.ToString());

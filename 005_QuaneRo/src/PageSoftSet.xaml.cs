@@ -89,7 +89,7 @@ namespace QuaneRo
                 // LoadSysConfig shows this value with "N0" grouping, so the commas are stripped
                 // before parsing, e.g. "100,000" becomes "100000".
                 string str = cmbNum.Text.Replace(",", "");
-                sysCfg.CaveMaxPoint = Base.Helper.Safe.ToInt(str);
+                sysCfg.CurveMaxPoint = Base.Helper.Safe.ToInt(str);
                 sysCfg.WinRefreshInterval = Base.Helper.Safe.ToInt(txtRefreshInterval.Text);
                 sysCfg.MapReplayInterval = Base.Helper.Safe.ToInt(txtReplayInterval.Text);
                 sysCfg.MapReplayType = cmbReplayType.SelectedIndex;
@@ -151,7 +151,7 @@ namespace QuaneRo
                 cmbAltiNum.SelectedIndex = sysCfg.AltiType;
                 // "N0" adds group separators, e.g. 500000 becomes "500,000", so the text matches
                 // the list items.
-                cmbNum.Text = sysCfg.CaveMaxPoint.ToString("N0");
+                cmbNum.Text = sysCfg.CurveMaxPoint.ToString("N0");
                 txtRefreshInterval.Text = sysCfg.WinRefreshInterval.ToString();
                 txtReplayInterval.Text = sysCfg.MapReplayInterval.ToString();
                 cmbReplayType.SelectedIndex = sysCfg.MapReplayType;

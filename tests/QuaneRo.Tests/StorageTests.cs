@@ -98,7 +98,7 @@ namespace QuaneRo.Tests
                 var loaded = new SysConfig();
                 Assert.Equal(0, loaded.AltiType);
                 Assert.Equal(200, loaded.WinRefreshInterval);
-                Assert.Equal(1000, loaded.CaveMaxPoint);
+                Assert.Equal(1000, loaded.CurveMaxPoint);
             }
             finally
             {
