@@ -136,11 +136,6 @@ namespace Base.SerialCom
             this.Len = 196;
             this.Crc = 0;
 
-            this.Head = new Byte[2] { 0x55, 0xAA };
-            this.Id = 4;
-            this.Len = 196;
-            this.Crc = 0;
-
         }
     }
 
@@ -200,13 +195,6 @@ namespace Base.SerialCom
            this.Param5 = 0;
            this.Param6 = 0;
 
-            Param1 = 0.0f;
-            Param2 = 0.0f;
-            Param3 = 0;
-            Param4 = 0;
-            Param5 = 0;
-            Param6 = 0;
-
         }
     }
     public struct ImuSysState
@@ -245,14 +233,6 @@ namespace Base.SerialCom
             strSn1 = null;
             strSn2 = null;
             strImuBoardVersion = null;
-            ImuSoftwareVer = 0;
-            ImuHardwareVer = 0;
-            rev = 0;
-            Sn0 = 0;
-            Sn1 = 0;
-            Sn2 = 0;
-            ImuBoardVersion = 0;
-            Rev = new Byte[16];
 
 
 

@@ -86,17 +86,11 @@ namespace Base.SerialCom
         /// </summary>
         public void LoadDevicConfig()
         {
-            string text = string.Empty;
-            text = this.m_file.ReadConfig("DeviceConfig.ini");
-            bool flag = !string.IsNullOrEmpty(text);
-            if (flag)
+            string text = this.m_file.ReadConfig("DeviceConfig.ini");
+            if (!string.IsNullOrEmpty(text))
             {
-                this.config = text.Replace("\r", "").Split(new char[]
-                {
-                    '\n'
-                });
-                bool flag2 = this.config != null && this.config.Length >= 1 && !string.IsNullOrWhiteSpace(this.config[0]);
-                if (flag2)
+                this.config = text.Replace("\r", "").Split('\n');
+                if (this.config != null && this.config.Length >= 1 && !string.IsNullOrWhiteSpace(this.config[0]))
                 {
                     // Convert.ToInt32 throws on a non-numeric first line, and nothing here catches
                     // it, so a bad file fails the constructor.
@@ -133,7 +127,7 @@ namespace Base.SerialCom
 
         private void Init()
         {
-            this.sp.DataReceived += new SerialDataReceivedEventHandler(this.ReceiveMsg);
+            this.sp.DataReceived += this.ReceiveMsg;
         }
 
         /// <summary>
@@ -144,11 +138,9 @@ namespace Base.SerialCom
         {
             try
             {
-                bool flag = this.state != SeralState.Open;
-                if (flag)
+                if (this.state != SeralState.Open)
                 {
-                    bool isOpen = this.sp.IsOpen;
-                    if (isOpen)
+                    if (this.sp.IsOpen)
                     {
                         this.sp.Close();
                     }
@@ -181,8 +173,7 @@ namespace Base.SerialCom
         {
             try
             {
-                bool flag = this.state == SeralState.Open;
-                if (flag)
+                if (this.state == SeralState.Open)
                 {
                     this.sp.Close();
                     this.SetState(SeralState.Close);
@@ -216,8 +207,7 @@ namespace Base.SerialCom
         /// </summary>
         private void OnHandleEvent()
         {
-            bool flag = this.SendSerialEvent != null;
-            if (flag)
+            if (this.SendSerialEvent != null)
             {
                 string text = this.PortName;
                 switch (this.state)
@@ -260,8 +250,7 @@ namespace Base.SerialCom
             string text = string.Empty;
             try
             {
-                bool isOpen = this.sp.IsOpen;
-                if (isOpen)
+                if (this.sp.IsOpen)
                 {
                     // The buffer is resized to exactly the pending count, so data.Length always
                     // equals the bytes read; zero pending gives an empty array and nothing is
@@ -271,8 +260,7 @@ namespace Base.SerialCom
                     // The Read return value is ignored; the full requested count is assumed to
                     // arrive.
                     this.sp.Read(this.data, 0, bytesToRead);
-                    bool flag = this.data.Length != 0;
-                    if (flag)
+                    if (this.data.Length != 0)
                     {
                         // The decoder gets the raw bytes before logging, so a throw in logging
                         // does not stop decoding, but a throw in decoding skips logging for this
@@ -282,8 +270,7 @@ namespace Base.SerialCom
                         // Always decoded as UTF-8 even in hex mode; a multi-byte character split
                         // across two reads decodes as replacement characters.
                         text = Encoding.UTF8.GetString(this.data, 0, this.data.Length);
-                        bool bAscii = this.m_bAscii;
-                        if (bAscii)
+                        if (this.m_bAscii)
                         {
                             this.AddLogEvent?.Invoke(text);
                             this.m_file.log(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff,") + text, "comrecv" + this.m_strStartTime);
@@ -345,16 +332,15 @@ namespace Base.SerialCom
         /// </summary>
         public static ComServer GetInstence()
         {
-            bool flag = ComServer.com == null;
-            if (flag)
+            if (com == null)
             {
-                ComServer.com = new ComServer();
+                com = new ComServer();
             }
-            return ComServer.com;
+            return com;
         }
 
-        public event ComServer.ComRunHdl SendSerialEvent;
-        public event ComServer.AddLogEventHandler AddLogEvent;
+        public event ComRunHdl SendSerialEvent;
+        public event AddLogEventHandler AddLogEvent;
 
         private SerialPort sp = new SerialPort();
 

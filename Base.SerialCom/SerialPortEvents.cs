@@ -50,8 +50,7 @@ namespace Base.SerialCom
         public SerialPortEvents(byte[] data, EvtMsgTypes mytype = EvtMsgTypes.None)
         {
             this.BufferData = data;
-            bool flag = mytype != EvtMsgTypes.None;
-            if (flag)
+            if (mytype != EvtMsgTypes.None)
             {
                 this.MsgType = mytype;
             }
@@ -93,8 +92,7 @@ namespace Base.SerialCom
         public void SetSerialPortEvents(byte[] data, EvtMsgTypes mytype = EvtMsgTypes.None)
         {
             this.BufferData = data;
-            bool flag = mytype != 0;
-            if (flag)
+            if (mytype != EvtMsgTypes.None)
             {
                 this.MsgType = mytype;
             }
