@@ -200,39 +200,39 @@ namespace Base.SerialCom
                     // The end marker is searched from the header position, so a marker that lies
                     // before the header is never paired with it.
                     xHead = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplyHead, 0);
-                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplayEnd, xHead);
+                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplyEnd, xHead);
 
                     int xFrameLength = xEnd - xHead;
                     // Stops on a missing header or end marker, on an empty span, or when the end
                     // marker is not fully buffered yet.
-                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypesEx.ReplayEnd.Length > BufList.Count)
+                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypesEx.ReplyEnd.Length > BufList.Count)
                     {
                         break;
                     }
                     else
                     {
                         // The reply runs from its header through the last byte of the end marker.
-                        List<byte> ReplayList = BufList.GetRange(xHead, xFrameLength + ComMsgTypesEx.ReplayEnd.Length);
+                        List<byte> ReplyList = BufList.GetRange(xHead, xFrameLength + ComMsgTypesEx.ReplyEnd.Length);
                         while (true)
                         {
                             // Searching from index 1 skips the header at position 0. Each later
                             // header drops everything before it, so the reply that is emitted
                             // starts at the last header before the end marker.
-                            int intRPH = Safe.ByteIndexOf(ReplayList.ToArray(), ComMsgTypesEx.ReplyHead, 1);
+                            int intRPH = Safe.ByteIndexOf(ReplyList.ToArray(), ComMsgTypesEx.ReplyHead, 1);
                             if (intRPH < 0)
                             {
                                 break;
                             }
                             else
                             {
-                                ReplayList.RemoveRange(0, intRPH);//跳过去;
+                                ReplyList.RemoveRange(0, intRPH);//跳过去;
                             }
                         }
-                        SerialPortEvents evt = new SerialPortEvents(ReplayList.ToArray(), EvtMsgTypes.DevParm);
+                        SerialPortEvents evt = new SerialPortEvents(ReplyList.ToArray(), EvtMsgTypes.DevParm);
                         CalOtherDataReceived(evt); //数据到达后产生一个委托给主界面
                         // Removes the full span, including the bytes in front of any later header
                         // that were dropped from the reply copy.
-                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypesEx.ReplayEnd.Length);
+                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypesEx.ReplyEnd.Length);
                         evt = null;
                     }
                 }
@@ -317,31 +317,31 @@ namespace Base.SerialCom
                     // TCP and plain serial use the ComMsgTypes reply markers. CAN, DecodeMsgEx and
                     // GPCHC use the ComMsgTypesEx markers.
                     xHead = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypes.ReplyHead, 0);
-                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypes.ReplayEnd, xHead);
+                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypes.ReplyEnd, xHead);
 
                     int xFrameLength = xEnd - xHead;
-                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypes.ReplayEnd.Length > BufList.Count)
+                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypes.ReplyEnd.Length > BufList.Count)
                     {
                         break;
                     }
                     else
                     {
-                        List<byte> ReplayList = BufList.GetRange(xHead, xFrameLength + ComMsgTypes.ReplayEnd.Length);
+                        List<byte> ReplyList = BufList.GetRange(xHead, xFrameLength + ComMsgTypes.ReplyEnd.Length);
                         while (true)
                         {
-                            int intRPH = Safe.ByteIndexOf(ReplayList.ToArray(), ComMsgTypes.ReplyHead, 1);
+                            int intRPH = Safe.ByteIndexOf(ReplyList.ToArray(), ComMsgTypes.ReplyHead, 1);
                             if (intRPH < 0)
                             {
                                 break;
                             }
                             else
                             {
-                                ReplayList.RemoveRange(0, intRPH);//跳过去;
+                                ReplyList.RemoveRange(0, intRPH);//跳过去;
                             }
                         }
-                        SerialPortEvents evt = new SerialPortEvents(ReplayList.ToArray(), EvtMsgTypes.DevParm);
+                        SerialPortEvents evt = new SerialPortEvents(ReplyList.ToArray(), EvtMsgTypes.DevParm);
                         CalOtherDataReceived(evt); //数据到达后产生一个委托给主界面
-                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypes.ReplayEnd.Length);
+                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypes.ReplyEnd.Length);
                         evt = null;
                     }
                 }
@@ -479,31 +479,31 @@ namespace Base.SerialCom
                 while (BufList.Count >= 6)
                 {
                     xHead = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypes.ReplyHead, 0);
-                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypes.ReplayEnd, xHead);
+                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypes.ReplyEnd, xHead);
 
                     int xFrameLength = xEnd - xHead;
-                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypes.ReplayEnd.Length > BufList.Count)
+                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypes.ReplyEnd.Length > BufList.Count)
                     {
                         break;
                     }
                     else
                     {
-                        List<byte> ReplayList = BufList.GetRange(xHead, xFrameLength + ComMsgTypes.ReplayEnd.Length);
+                        List<byte> ReplyList = BufList.GetRange(xHead, xFrameLength + ComMsgTypes.ReplyEnd.Length);
                         while (true)
                         {
-                            int intRPH = Safe.ByteIndexOf(ReplayList.ToArray(), ComMsgTypes.ReplyHead, 1);
+                            int intRPH = Safe.ByteIndexOf(ReplyList.ToArray(), ComMsgTypes.ReplyHead, 1);
                             if (intRPH < 0)
                             {
                                 break;
                             }
                             else
                             {
-                                ReplayList.RemoveRange(0, intRPH);//跳过去;
+                                ReplyList.RemoveRange(0, intRPH);//跳过去;
                             }
                         }
-                        SerialPortEvents evt = new SerialPortEvents(ReplayList.ToArray(), EvtMsgTypes.DevParm);
+                        SerialPortEvents evt = new SerialPortEvents(ReplyList.ToArray(), EvtMsgTypes.DevParm);
                         CalOtherDataReceived(evt); //数据到达后产生一个委托给主界面
-                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypes.ReplayEnd.Length);
+                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypes.ReplyEnd.Length);
                         evt = null;
                     }
                 }
@@ -861,31 +861,31 @@ namespace Base.SerialCom
                 while (BufList.Count >= 6)
                 {
                     xHead = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplyHead, 0);
-                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplayEnd, xHead);
+                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplyEnd, xHead);
 
                     int xFrameLength = xEnd - xHead;
-                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypesEx.ReplayEnd.Length > BufList.Count)
+                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypesEx.ReplyEnd.Length > BufList.Count)
                     {
                         break;
                     }
                     else
                     {
-                        List<byte> ReplayList = BufList.GetRange(xHead, xFrameLength + ComMsgTypesEx.ReplayEnd.Length);
+                        List<byte> ReplyList = BufList.GetRange(xHead, xFrameLength + ComMsgTypesEx.ReplyEnd.Length);
                         while (true)
                         {
-                            int intRPH = Safe.ByteIndexOf(ReplayList.ToArray(), ComMsgTypesEx.ReplyHead, 1);
+                            int intRPH = Safe.ByteIndexOf(ReplyList.ToArray(), ComMsgTypesEx.ReplyHead, 1);
                             if (intRPH < 0)
                             {
                                 break;
                             }
                             else
                             {
-                                ReplayList.RemoveRange(0, intRPH);//跳过去;
+                                ReplyList.RemoveRange(0, intRPH);//跳过去;
                             }
                         }
-                        SerialPortEvents evt = new SerialPortEvents(ReplayList.ToArray(), EvtMsgTypes.DevParm);
+                        SerialPortEvents evt = new SerialPortEvents(ReplyList.ToArray(), EvtMsgTypes.DevParm);
                         CalOtherDataReceived(evt); //数据到达后产生一个委托给主界面
-                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypesEx.ReplayEnd.Length);
+                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypesEx.ReplyEnd.Length);
                         evt = null;
                     }
                 }
@@ -963,31 +963,31 @@ namespace Base.SerialCom
                 while (BufList.Count >= 6)
                 {
                     xHead = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplyHead, 0);
-                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplayEnd, xHead);
+                    xEnd = Safe.ByteIndexOf(BufList.ToArray(), ComMsgTypesEx.ReplyEnd, xHead);
 
                     int xFrameLength = xEnd - xHead;
-                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypesEx.ReplayEnd.Length > BufList.Count)
+                    if (xHead == -1 || xEnd == -1 || xFrameLength == 0 || xHead + xFrameLength + ComMsgTypesEx.ReplyEnd.Length > BufList.Count)
                     {
                         break;
                     }
                     else
                     {
-                        List<byte> ReplayList = BufList.GetRange(xHead, xFrameLength + ComMsgTypesEx.ReplayEnd.Length);
+                        List<byte> ReplyList = BufList.GetRange(xHead, xFrameLength + ComMsgTypesEx.ReplyEnd.Length);
                         while (true)
                         {
-                            int intRPH = Safe.ByteIndexOf(ReplayList.ToArray(), ComMsgTypesEx.ReplyHead, 1);
+                            int intRPH = Safe.ByteIndexOf(ReplyList.ToArray(), ComMsgTypesEx.ReplyHead, 1);
                             if (intRPH < 0)
                             {
                                 break;
                             }
                             else
                             {
-                                ReplayList.RemoveRange(0, intRPH);//跳过去;
+                                ReplyList.RemoveRange(0, intRPH);//跳过去;
                             }
                         }
-                        SerialPortEvents evt = new SerialPortEvents(ReplayList.ToArray(), EvtMsgTypes.DevParm);
+                        SerialPortEvents evt = new SerialPortEvents(ReplyList.ToArray(), EvtMsgTypes.DevParm);
                         CalOtherDataReceived(evt); //数据到达后产生一个委托给主界面
-                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypesEx.ReplayEnd.Length);
+                        BufList.RemoveRange(xHead, xFrameLength + ComMsgTypesEx.ReplyEnd.Length);
                         evt = null;
                     }
                 }
@@ -1089,10 +1089,10 @@ namespace Base.SerialCom
                     else
                     {
                         CanMessageList.Clear();
-                        CanMessageList.AddRange(BufList.GetRange(intIndex, msgHeadLen + (int)msgHeadType.msgLen + 4));
+                        CanMessageList.AddRange(BufList.GetRange(intIndex, msgHeadLen + msgHeadType.msgLen + 4));
                         // The message leaves the buffer whether or not its id and size are
                         // recognised.
-                        BufList.RemoveRange(intIndex, msgHeadLen + (int)msgHeadType.msgLen + 4);
+                        BufList.RemoveRange(intIndex, msgHeadLen + msgHeadType.msgLen + 4);
 
                         if (msgHeadType.msgID == 268)
                         {
@@ -1281,9 +1281,7 @@ namespace Base.SerialCom
             // The whole message, header included, is written to the log as hex next to the CSV
             // line.
             string resData = Safe.GetHexStr(data);
-            string line = null;
-
-            line = bestGnssPosType.solstaus.ToString() + "," + bestGnssPosType.postype.ToString() + "," +
+            string line = bestGnssPosType.solstaus.ToString() + "," + bestGnssPosType.postype.ToString() + "," +
                 bestGnssPosType.lat.ToString() + "," + bestGnssPosType.lon.ToString() + "," +
                 bestGnssPosType.alt.ToString() + "," + bestGnssPosType.undulation.ToString() + "," +
                 bestGnssPosType.datumid.ToString() + "," + bestGnssPosType.latstd.ToString() + "," +
@@ -1298,7 +1296,7 @@ namespace Base.SerialCom
                 bestGnssPosType.crc.ToString();
             // The number is the file-type argument passed to FileHelper.WriteTxtEx.
             RecordData(line, "BestGnssPosType", 1);
-            FH.log((DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "BestGnssPosType");
+            FH.log(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "BestGnssPosType");
             return true;
         }
 
@@ -1317,15 +1315,13 @@ namespace Base.SerialCom
             rawImuType.crc = BitConverter.ToUInt32(data, 68);
 
             string resData = Safe.GetHexStr(data);
-            string line = null;
-
-            line = rawImuType.week.ToString() + "," + rawImuType.sec.ToString() + "," +
+            string line = rawImuType.week.ToString() + "," + rawImuType.sec.ToString() + "," +
                 rawImuType.imuStatus.ToString() + "," + rawImuType.accZ.ToString() + "," +
                 rawImuType.accY.ToString() + "," + rawImuType.accX.ToString() + "," +
                 rawImuType.gyroZ.ToString() + "," + rawImuType.gyroY.ToString() + "," +
                 rawImuType.gyroX.ToString() + "," + rawImuType.crc.ToString();
             RecordData(line, "RawImuType", 2);
-            FH.log((DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "RawImuType");
+            FH.log(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "RawImuType");
             return true;
         }
 
@@ -1343,15 +1339,13 @@ namespace Base.SerialCom
             corrImuType.crc = BitConverter.ToUInt32(data, 88);
 
             string resData = Safe.GetHexStr(data);
-            string line = null;
-
-            line = corrImuType.week.ToString() + "," + corrImuType.sec.ToString() + "," +
+            string line = corrImuType.week.ToString() + "," + corrImuType.sec.ToString() + "," +
                 corrImuType.pitchRate.ToString() + "," + corrImuType.rollRate.ToString() + "," +
                 corrImuType.yawRate.ToString() + "," + corrImuType.accLat.ToString() + "," +
                 corrImuType.accLon.ToString() + "," + corrImuType.accAlt.ToString() + "," +
                 corrImuType.crc.ToString();
             RecordData(line, "CorrImuType", 3);
-            FH.log((DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "CorrImuType");
+            FH.log(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "CorrImuType");
             return true;
         }
 
@@ -1373,15 +1367,13 @@ namespace Base.SerialCom
             pvaType.crc = BitConverter.ToUInt32(data, 116);
 
             string resData = Safe.GetHexStr(data);
-            string line = null;
-
-            line = pvaType.week.ToString() + "," + pvaType.sec.ToString() + "," +
+            string line = pvaType.week.ToString() + "," + pvaType.sec.ToString() + "," +
                 pvaType.lat.ToString() + "," + pvaType.lon.ToString() + "," + pvaType.alt.ToString() + "," +
                 pvaType.vn.ToString() + "," + pvaType.ve.ToString() + "," + pvaType.vu.ToString() + "," +
                 pvaType.roll.ToString() + "," + pvaType.pitch.ToString() + "," + pvaType.yaw.ToString() + "," +
                 pvaType.status.ToString() + "," + pvaType.crc.ToString();
             RecordData(line, "PvaType", 4);
-            FH.log((DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "PvaType");
+            FH.log(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "PvaType");
             return true;
         }
 
@@ -1414,9 +1406,7 @@ namespace Base.SerialCom
             pvaXType.crc = BitConverter.ToUInt32(data, 154);
 
             string resData = Safe.GetHexStr(data);
-            string line = null;
-
-            line = pvaXType.insStatus.ToString() + "," + pvaXType.posType.ToString() + "," +
+            string line = pvaXType.insStatus.ToString() + "," + pvaXType.posType.ToString() + "," +
                 pvaXType.lat.ToString() + "," + pvaXType.lon.ToString() + "," + pvaXType.alt.ToString() + "," +
                 pvaXType.undulation.ToString() + "," + pvaXType.vn.ToString() + "," + pvaXType.ve.ToString() + "," +
                 pvaXType.vu.ToString() + "," + pvaXType.roll.ToString() + "," + pvaXType.pitch.ToString() + "," +
@@ -1426,7 +1416,7 @@ namespace Base.SerialCom
                 pvaXType.yawStd.ToString() + "," + pvaXType.extSolStatus.ToString() + "," +
                 pvaXType.timeUpdate.ToString() + "," + pvaXType.crc.ToString();
             RecordData(line, "PvaXType", 5);
-            FH.log((DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "PvaXType");
+            FH.log(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.f,") + resData, "PvaXType");
             return true;
         }
 
@@ -1439,14 +1429,6 @@ namespace Base.SerialCom
         private void RecordData(string resData, string name, int type)
         {
             #region 根据比较生成新的文件
-            int hour;
-            int min;
-            int sec;
-            DateTime time = DateTime.Now;
-            hour = time.Hour;
-            min = time.Minute;
-            sec = time.Second;
-
             string NewFilePath = string.Empty;
             // The file name is the name plus GroupNavData.NumSign padded to three digits. Example:
             // "PvaType" with NumSign 7 gives "PvaType-007.csv".

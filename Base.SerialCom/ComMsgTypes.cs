@@ -24,7 +24,7 @@ namespace Base.SerialCom
             85
         };
 
-        public static byte[] ReplayEnd = new byte[]
+        public static byte[] ReplyEnd = new byte[]
         {
             0,
             byte.MaxValue

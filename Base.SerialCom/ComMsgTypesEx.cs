@@ -164,7 +164,7 @@ namespace Base.SerialCom
             36
         };
 
-        public static byte[] ReplayEnd = new byte[]
+        public static byte[] ReplyEnd = new byte[]
         {
             13,
             10

@@ -408,7 +408,7 @@ namespace QuaneRo
             // The search for the end marker starts at the head, so an end marker before the head
             // is not matched.
             int idx = Safe.ByteIndexOf(data, ComMsgTypes.ReplyHead, 0);
-            int end = Safe.ByteIndexOf(data, ComMsgTypes.ReplayEnd, idx);
+            int end = Safe.ByteIndexOf(data, ComMsgTypes.ReplyEnd, idx);
             int len = end - idx;
             if (idx < 0 || end < 0)
             {
@@ -422,7 +422,7 @@ namespace QuaneRo
             bys.AddRange(data);
             // The slice runs from the reply head through the end marker inclusive. For example, a
             // head at 3 and a 2-byte end marker at 20 give 19 bytes.
-            myPageDevParm.ReceiveData(bys.GetRange(idx, len + ComMsgTypes.ReplayEnd.Length));
+            myPageDevParm.ReceiveData(bys.GetRange(idx, len + ComMsgTypes.ReplyEnd.Length));
         }
         /// <summary>
         /// 收到GNSS接收机的回复数据
@@ -436,7 +436,7 @@ namespace QuaneRo
             }
             // Same framing as SetParmData, but with the ComMsgTypesEx markers and ReceiveDataEx.
             int idx = Safe.ByteIndexOf(data, ComMsgTypesEx.ReplyHead, 0);
-            int end = Safe.ByteIndexOf(data, ComMsgTypesEx.ReplayEnd, idx);
+            int end = Safe.ByteIndexOf(data, ComMsgTypesEx.ReplyEnd, idx);
             int len = end - idx;
             if (idx < 0 || end < 0)
             {
@@ -448,7 +448,7 @@ namespace QuaneRo
             }
             var bys = new List<byte>();
             bys.AddRange(data);
-            myPageDevParm.ReceiveDataEx(bys.GetRange(idx, len + ComMsgTypesEx.ReplayEnd.Length));
+            myPageDevParm.ReceiveDataEx(bys.GetRange(idx, len + ComMsgTypesEx.ReplyEnd.Length));
         }
         /// <summary>
         /// 收到GNSS接收机的回复数据
