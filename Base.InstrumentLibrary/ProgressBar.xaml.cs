@@ -231,8 +231,8 @@ namespace Base.InstrumentLibrary
             this.preLowerNum = Math.Round(this.RectBgLeft.ActualWidth / (this.ProcColor.ActualWidth - 6.0), 3);
             // The +3.0 adds the first splitter's width into the upper boundary; rounding can push
             // the result past 1.0, hence the clamp below.
-            double num = Math.Round((this.RectBgLeft.ActualWidth + this.RectBgCenter.ActualWidth + 3.0) / (this.ProcColor.ActualWidth - 6.0), 3);
-            this.preUpperNum = ((num > 1.0) ? 1.0 : num);
+            double upper = Math.Round((this.RectBgLeft.ActualWidth + this.RectBgCenter.ActualWidth + 3.0) / (this.ProcColor.ActualWidth - 6.0), 3);
+            this.preUpperNum = ((upper > 1.0) ? 1.0 : upper);
             this.txtLowNum.Text = this.LowerNum.ToString();
             this.txtUppNum.Text = this.UpperNum.ToString();
         }
@@ -244,21 +244,21 @@ namespace Base.InstrumentLibrary
                 System.Windows.Point position = e.GetPosition(this.ProcColor);
                 // Double-click point as a percentage of the track, used directly as the star
                 // weight of the left column; the right column keeps its current share.
-                double num = Math.Round(position.X / this.ProcColor.ActualWidth * 100.0, 1);
-                double num2 = Math.Round(this.GridCol_Right.ActualWidth / this.ProcColor.ActualWidth * 100.0, 1);
+                double leftWeight = Math.Round(position.X / this.ProcColor.ActualWidth * 100.0, 1);
+                double rightWeight = Math.Round(this.GridCol_Right.ActualWidth / this.ProcColor.ActualWidth * 100.0, 1);
                 // Centre gets whatever is left after the click point, the right column and both
                 // splitters; a click inside the right segment makes this negative, so it is
                 // clamped to zero.
-                double num3 = Math.Round((this.ProcColor.ActualWidth - position.X - this.GridCol_Right.ActualWidth - this.spt01.ActualWidth - this.spt02.ActualWidth) / this.ProcColor.ActualWidth * 100.0, 1);
-                if (num3 < 0.0)
+                double centerWeight = Math.Round((this.ProcColor.ActualWidth - position.X - this.GridCol_Right.ActualWidth - this.spt01.ActualWidth - this.spt02.ActualWidth) / this.ProcColor.ActualWidth * 100.0, 1);
+                if (centerWeight < 0.0)
                 {
-                    num3 = 0.0;
+                    centerWeight = 0.0;
                 }
                 // Star weights need not sum to 100; WPF divides the free width in proportion to
                 // them.
-                this.GridCol_Left.Width = new System.Windows.GridLength(num, System.Windows.GridUnitType.Star);
-                this.GridCol_Center.Width = new System.Windows.GridLength(num3, System.Windows.GridUnitType.Star);
-                this.GridCol_Right.Width = new System.Windows.GridLength(num2, System.Windows.GridUnitType.Star);
+                this.GridCol_Left.Width = new System.Windows.GridLength(leftWeight, System.Windows.GridUnitType.Star);
+                this.GridCol_Center.Width = new System.Windows.GridLength(centerWeight, System.Windows.GridUnitType.Star);
+                this.GridCol_Right.Width = new System.Windows.GridLength(rightWeight, System.Windows.GridUnitType.Star);
             }
         }
 
