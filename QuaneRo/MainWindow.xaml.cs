@@ -609,8 +609,8 @@ namespace QuaneRo
                 // little-endian.
                 turntableInformation.InaxleState = BitConverter.ToUInt16(data, 5 * 3 + 8);
                 byte low, high;
-                low = (byte)((UInt16)turntableInformation.InaxleState & 0xFF);
-                high = (byte)((UInt16)turntableInformation.InaxleState >> 8);
+                low = (byte)(turntableInformation.InaxleState & 0xFF);
+                high = (byte)(turntableInformation.InaxleState >> 8);
                 // The flags are masked, not shifted. Each field ends up as 0 or as the mask itself
                 // (0x20, 0x40, 0x80), so test them for non-zero, not for 1.
                 turntableInformation.InaxleEnable = (byte)(low & 0x20);
@@ -621,8 +621,8 @@ namespace QuaneRo
                 // The outer-axle status word is at 5*7+8 = 43 and has the same bit layout as the
                 // inner axle.
                 turntableInformation.OutaxleState = BitConverter.ToUInt16(data, 5 * 7 + 8);
-                low = (byte)((UInt16)turntableInformation.OutaxleState & 0xFF);
-                high = (byte)((UInt16)turntableInformation.OutaxleState >> 8);
+                low = (byte)(turntableInformation.OutaxleState & 0xFF);
+                high = (byte)(turntableInformation.OutaxleState >> 8);
                 turntableInformation.OutaxleEnable = (byte)(low & 0x20);
                 turntableInformation.OutaxleArrive = (byte)(low & 0x40);
                 turntableInformation.OutaxleOk = (byte)(low & 0x80);
@@ -783,11 +783,11 @@ namespace QuaneRo
                     // A bound of 0 means the colour range is taken from the bar.
                     if (lowerNum == 0)
                     {
-                        lowerNum = (int)MyBar.LowerNum;
+                        lowerNum = MyBar.LowerNum;
                     }
                     if (upperNum == 0)
                     {
-                        upperNum = (int)MyBar.UpperNum;
+                        upperNum = MyBar.UpperNum;
                     }
                 }
                 if (mh.MyMap != null)
@@ -879,7 +879,7 @@ namespace QuaneRo
                         // small.
                         if (MyBar.MaxValue < curLine) MyBar.MaxValue = curLine;
                         MyBar.CurrentValue = curLine;
-                        AddMapRoute(longitude, latitude, curLine, (int)MyBar.LowerNum, (int)MyBar.UpperNum);
+                        AddMapRoute(longitude, latitude, curLine, MyBar.LowerNum, MyBar.UpperNum);
                         DispatcherHelper.Delay(cfg.MapReplayInterval);
                     }
                     sr.Close();
@@ -1765,14 +1765,14 @@ namespace QuaneRo
             // Samples enter the 1000-point buffers at the right end, so n samples fill slots
             // 1000 - n to 999. No popup appears left of the first sample or right of the latest
             // one. Temperature and baseline are bounded by their own counters.
-            if (idx < 0 || idx > 999 || idx < 1000 - numIndex || (((FrameworkElement)myPlot).Name == "wpfPlot41" && idx < 1000 - numIndex_41)
-                                          || (((FrameworkElement)myPlot).Name == "wpfPlot43" && idx < 1000 - numIndex_46))
+            if (idx < 0 || idx > 999 || idx < 1000 - numIndex || (myPlot.Name == "wpfPlot41" && idx < 1000 - numIndex_41)
+                                          || (myPlot.Name == "wpfPlot43" && idx < 1000 - numIndex_46))
             {
                 PlotPop1.IsOpen = false;
                 myPopupTxt1.Text = idx.ToString();
                 return;
             }
-            var pot = GetValByName(((FrameworkElement)myPlot).Name, idx);
+            var pot = GetValByName(myPlot.Name, idx);
             double valY1 = pot.Value;
             double pixelY = myPlot.Plot.GetPixelY(valY1);
             double pixelY2 = myPlot.Plot.GetPixelY(mouseY);
@@ -1783,11 +1783,11 @@ namespace QuaneRo
                 // The status plot holds four overlapping traces, so only the horizontal distance
                 // is tested there. On the other plots the pointer must also be within 16 px of the
                 // value.
-                if (((FrameworkElement)myPlot).Name == "wpfPlot42" || Math.Abs(pixelY2 - pixelY) < 16)
+                if (myPlot.Name == "wpfPlot42" || Math.Abs(pixelY2 - pixelY) < 16)
                 {
                     // Closing before reopening when the plot or index changes lets the popup,
                     // which is placed at the mouse, move to the new point.
-                    if (oldPlotName != ((FrameworkElement)myPlot).Name || oldPlotIdx != idx)
+                    if (oldPlotName != myPlot.Name || oldPlotIdx != idx)
                     {
                         PlotPop1.IsOpen = false;
                     }
@@ -1795,7 +1795,7 @@ namespace QuaneRo
                     myPopupTxt1.Text = pot.Text.Replace(", ","\r\n");
                     PlotPop1.IsOpen = true;
                     oldPlotIdx = idx;
-                    oldPlotName = (string)((FrameworkElement)myPlot).Name;
+                    oldPlotName = myPlot.Name;
                 }
             }
         }
@@ -1933,15 +1933,15 @@ namespace QuaneRo
             }
 
             // Every menu button not tied to p is unchecked, and p null unchecks them all.
-            if ((object)p != (object)this.myPageConnect)
+            if (p != this.myPageConnect)
                 this.btnMenu_Connect.IsChecked = false;
-            if ((object)p != (object)this.myPageImuCmdTool)
+            if (p != this.myPageImuCmdTool)
                 this.btnMenu_Param.IsChecked = false;
-            if ((object)p != (object)this.myPageData)
+            if (p != this.myPageData)
                 this.btnMenu_OTA.IsChecked = false;
-            if ((object)p != (object)this.myPageImuParm)
+            if (p != this.myPageImuParm)
                 this.btnMenu_Set.IsChecked = false;
-            if ((object)p != (object)this.myPageAbout)
+            if (p != this.myPageAbout)
                 this.btnMenu_addr.IsChecked = false;
         }
 
@@ -2181,8 +2181,6 @@ namespace QuaneRo
                     return false;
                 }
  
-                Int16 word1 = BitConverter.ToInt16(data, 2);
-                Int16 word2 = BitConverter.ToInt16(data, 4);
                 // Layout: u32 software version at 6, u32 hardware version at 10, u16 board version
                 // at 14, three u32 serial parts at 16, 20 and 24, and a u16 at 28. A shorter frame
                 // throws and the labels keep their old text.
@@ -2223,12 +2221,6 @@ namespace QuaneRo
                 {
                     return false;
                 }
-
-                // In this layout, bytes 2-3 come first, then the id byte at 4 and a u16 length at
-                // 5.
-                UInt16 crc3 = BitConverter.ToUInt16(data, 2);
-                var msgId = data[4];
-                UInt16 dataLength = BitConverter.ToUInt16(data, 5);
 
                 // Each version is three single bytes shown as verA.B.C, so bytes 1, 2, 3 give
                 // "ver1.2.3".

@@ -1799,7 +1799,7 @@ namespace QuaneRo
         {
             // Exact, case-sensitive match: "ok", "OK " or any other text counts as failure. The
             // body never holds the terminating CR, because ReceiveDataEx cuts it off.
-            return (str == "OK") ? true : false; // CAN回复都是OK或ERROR
+            return str == "OK"; // CAN回复都是OK或ERROR
         }
 
         /// <summary>

@@ -182,12 +182,12 @@ namespace QuaneRo
                         }
                         if (!string.IsNullOrWhiteSpace(config[6]))
                         {
-                            ckSaveData.IsChecked = config[6] == "1" ? true : false;
+                            ckSaveData.IsChecked = config[6] == "1";
                         }
                         // Set directly because restoring an unchecked box onto a box that is
                         // already unchecked raises no Unchecked event, so CkSaveData_Checked would
                         // not run.
-                        hdl.IsRecord = ckSaveData.IsChecked == true ? true : false;
+                        hdl.IsRecord = ckSaveData.IsChecked == true;
 
                         if (config.Length >= 9 && !string.IsNullOrWhiteSpace(config[7]) && !string.IsNullOrWhiteSpace(config[8]))
                         {
@@ -472,7 +472,7 @@ namespace QuaneRo
                 GroupNavData.NewSignNum();
                 ckSaveData.Content = "保存数据[" + GroupNavData.NumSign.ToString() + "]";
             }
-            hdl.IsRecord = ckSaveData.IsChecked == true ? true : false;
+            hdl.IsRecord = ckSaveData.IsChecked == true;
 
             if (IsSysLoad)
             {

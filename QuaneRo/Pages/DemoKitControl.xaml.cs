@@ -918,11 +918,11 @@ namespace QuaneRo.Pages
 
             if (rcvmsgid == 4)
             {
-                m_DKInfo.ImuInfo[imuid - 1].bWriteCalibrate = (rcvsubmsgid > 0) ? true : false;
+                m_DKInfo.ImuInfo[imuid - 1].bWriteCalibrate = rcvsubmsgid > 0;
             }
             else if (rcvmsgid == 5)
             {
-                m_DKInfo.ImuInfo[imuid - 1].bWriteFlash = (rcvsubmsgid > 0) ? true : false;
+                m_DKInfo.ImuInfo[imuid - 1].bWriteFlash = rcvsubmsgid > 0;
             }
 
 
