@@ -377,7 +377,7 @@ namespace QuaneRo.GIS
 
                 foreach (GMapMarker mak in MyMap.Markers.ToList().Where(x => SafeStr(x.Tag) == TagName || SafeStr(x.Tag).Contains(TagName + "-")))
                 {
-                    System.Windows.UIElement cms = (System.Windows.UIElement)mak.Shape;
+                    System.Windows.UIElement cms = mak.Shape;
                     if (cms == null)
                     {
                         cms = new System.Windows.Shapes.Path();

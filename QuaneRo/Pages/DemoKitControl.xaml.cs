@@ -754,11 +754,11 @@ namespace QuaneRo.Pages
 
 
                             NavList.Clear();
-                            NavList.AddRange(BufList.GetRange(i, (int)(DemoKitByteLength - CrcLength + demokitMsg.Len + CrcLength)));
+                            NavList.AddRange(BufList.GetRange(i, DemoKitByteLength - CrcLength + demokitMsg.Len + CrcLength));
 
                             // The frame leaves the buffer before its CRC is checked, so a corrupt
                             // frame is dropped rather than rescanned for a later head.
-                            BufList.RemoveRange(i,(int)(DemoKitByteLength - CrcLength + demokitMsg.Len + CrcLength));
+                            BufList.RemoveRange(i,DemoKitByteLength - CrcLength + demokitMsg.Len + CrcLength);
 
                             UInt32 recvcrc = BitConverter.ToUInt32(NavList.ToArray(), NavList.Count - CrcLength);
                             //计算校验和
@@ -791,7 +791,7 @@ namespace QuaneRo.Pages
                                 // The inner message is Len - 4 bytes starting at offset 10. It
                                 // still ends with its own 4-byte CRC, which the checks below
                                 // verify separately.
-                                ImuDataList.AddRange(NavList.GetRange(DemoKitByteLength, (int)(demokitMsg.Len - CrcLength)));
+                                ImuDataList.AddRange(NavList.GetRange(DemoKitByteLength, demokitMsg.Len - CrcLength));
 
                                 // CheckImuInfoMsg returns 1 only for a valid 261 info reply, 2 for
                                 // a bad inner CRC, and 3 for any other id. Everything except 1 is
@@ -816,7 +816,7 @@ namespace QuaneRo.Pages
                             {
                                 m_DKInfo.bOnLine = 1;
                                 ImuDataList.Clear();
-                                ImuDataList.AddRange(NavList.GetRange(DemoKitByteLength, (int)(demokitMsg.Len - CrcLength)));
+                                ImuDataList.AddRange(NavList.GetRange(DemoKitByteLength, demokitMsg.Len - CrcLength));
 
                                 SetValuesDemoKit(ImuDataList.ToArray());
 
@@ -912,8 +912,8 @@ namespace QuaneRo.Pages
             }
 
 
-            ushort rcvmsgid = (ushort)BitConverter.ToUInt16(data, 2);
-            byte rcvsubmsgid = (byte)data[2 + 2];
+            ushort rcvmsgid = BitConverter.ToUInt16(data, 2);
+            byte rcvsubmsgid = data[2 + 2];
             ushort rcvlen = BitConverter.ToUInt16(data, 2 + 3);
 
             if (rcvmsgid == 4)
@@ -946,8 +946,8 @@ namespace QuaneRo.Pages
 
             }
 
-            ushort rcvmsgid = (ushort)BitConverter.ToUInt16(data, 2);
-            byte rcvsubmsgid = (byte)data[2 + 2];
+            ushort rcvmsgid = BitConverter.ToUInt16(data, 2);
+            byte rcvsubmsgid = data[2 + 2];
             ushort rcvlen = BitConverter.ToUInt16(data, 2 + 3);
 
             if (rcvmsgid != 261)
@@ -1033,14 +1033,14 @@ namespace QuaneRo.Pages
                 }
 
 
-                ushort rcvmsgid = (ushort)BitConverter.ToUInt16(data, 2);
+                ushort rcvmsgid = BitConverter.ToUInt16(data, 2);
 
                 // Layout for id 513: status byte at 4, a 2-byte field at 5, temperature at 7, gyro
                 // x/y/z at 11/15/19 and acc x/y/z at 23/27/31. That is 35 bytes plus the CRC.
                 if (rcvmsgid == 513)
                 {
-                    byte bImuTempstatus = (byte)data[2 + 2];
-                    ushort nImuExioStaus = (ushort)BitConverter.ToUInt16(data, 2 + 3);
+                    byte bImuTempstatus = data[2 + 2];
+                    ushort nImuExioStaus = BitConverter.ToUInt16(data, 2 + 3);
                     // Id 513 carries no attitude or time, so these are zeroed to keep every CSV
                     // column in place.
                     imuUs = 0;
@@ -1093,8 +1093,8 @@ namespace QuaneRo.Pages
                 {
                     // Layout for id 512: time at 7, pitch/roll/yaw at 11/15/19, acc at 23..31,
                     // gyro at 35..43 and temperature at 47. That is 51 bytes plus the CRC.
-                    byte bImuTempstatus = (byte)data[2 + 2];
-                    ushort nImuExioStaus = (ushort)BitConverter.ToUInt16(data, 2 + 3);
+                    byte bImuTempstatus = data[2 + 2];
+                    ushort nImuExioStaus = BitConverter.ToUInt16(data, 2 + 3);
                     imuUs = BitConverter.ToUInt32(data, 2 + 5);
                     // Pitch precedes Roll in the message, but the CSV row puts Roll first.
                     Pitch = Math.Round(BitConverter.ToSingle(data, 2 + 9), 4);
@@ -1108,11 +1108,7 @@ namespace QuaneRo.Pages
                     Gyro_z = Math.Round(BitConverter.ToSingle(data, 2 + 41), 4);
                     imuTemp = Math.Round(BitConverter.ToSingle(data, 2 + 45), 4);
 
-                    string recvstr = string.Empty;
-
-
-
-                    recvstr = Roll + ", " + Pitch + ", " + Yaw + ", " + Acc_x + ", " + Acc_y + ", " + Acc_z + ", " + Gyro_x + ", " + Gyro_y + ", " + Gyro_z + ", " + imuUs + ", " + imuTemp;
+                    string recvstr = Roll + ", " + Pitch + ", " + Yaw + ", " + Acc_x + ", " + Acc_y + ", " + Acc_z + ", " + Gyro_x + ", " + Gyro_y + ", " + Gyro_z + ", " + imuUs + ", " + imuTemp;
 
 
                     switch (imuid)
@@ -1145,7 +1141,7 @@ namespace QuaneRo.Pages
                 {
                     // Id 2 has no status byte, so every field sits one byte earlier than in 512,
                     // with temperature at 46.
-                    ushort nImuExioStaus = (ushort)BitConverter.ToUInt16(data, 2 + 2);
+                    ushort nImuExioStaus = BitConverter.ToUInt16(data, 2 + 2);
                     imuUs = BitConverter.ToUInt32(data, 2 + 4);
                     Pitch = Math.Round(BitConverter.ToSingle(data, 2 + 8), 4);
                     Roll = Math.Round(BitConverter.ToSingle(data, 2 + 12), 4);
@@ -1158,10 +1154,7 @@ namespace QuaneRo.Pages
                     Gyro_z = Math.Round(BitConverter.ToSingle(data, 2 + 40), 4);
                     imuTemp = Math.Round(BitConverter.ToSingle(data, 2 + 44), 4);
 
-                    string recvstr = string.Empty;
-
-
-                    recvstr = Roll + ", " + Pitch + ", " + Yaw + ", " + Acc_x + ", " + Acc_y + ", " + Acc_z + ", " + Gyro_x + ", " + Gyro_y + ", " + Gyro_z + ", " + imuUs + ", " + imuTemp;
+                    string recvstr = Roll + ", " + Pitch + ", " + Yaw + ", " + Acc_x + ", " + Acc_y + ", " + Acc_z + ", " + Gyro_x + ", " + Gyro_y + ", " + Gyro_z + ", " + imuUs + ", " + imuTemp;
 
 
                     switch (imuid)
@@ -1206,8 +1199,7 @@ namespace QuaneRo.Pages
         {
             try
             {
-                string sValues = string.Empty;
-                sValues = Roll + ", " + Pitch + ", " + Yaw + ", " + Acc_x + ", " + Acc_y + ", " + Acc_z + ", " + Gyro_x + ", " + Gyro_y + ", " + Gyro_z + ", " + imuUs + ", " + imuTemp;
+                string sValues = Roll + ", " + Pitch + ", " + Yaw + ", " + Acc_x + ", " + Acc_y + ", " + Acc_z + ", " + Gyro_x + ", " + Gyro_y + ", " + Gyro_z + ", " + imuUs + ", " + imuTemp;
                 string filename = "ImuData-" + boardid.ToString() + "-" + imuid.ToString() + ".csv";
                 FH.WriteTxtEx(sValues, filename,6);
                 sValues = null;

@@ -521,7 +521,7 @@ namespace QuaneRo.Pages
                 // and the decoder see only the received bytes and not the rest of the 64-byte
                 // frame buffer. Because recvdata is null after every frame, this always creates a
                 // new array.
-                Array.Resize(ref recvdata, (int)item.frame.len);
+                Array.Resize(ref recvdata, item.frame.len);
                 Array.Copy(data[i].frame.data, recvdata, item.frame.len);
                 // Bytes that are not valid UTF-8 show up as replacement characters in ASCII mode.
                 string msg = Encoding.UTF8.GetString(recvdata, 0, recvdata.Length);
@@ -581,7 +581,7 @@ namespace QuaneRo.Pages
             // above, and any nonzero eff, rtr or err counts as set. Example: id 1280 (0x500) with
             // eff 1 gives 0x80000500, and with eff 0 it stays 0x00000500. The ID is not masked, so
             // it must fit in 29 bits.
-            return (UInt32)((id) | (uEff << 31) | (uRtr << 30) | (uErr << 29));
+            return id | (uEff << 31) | (uRtr << 30) | (uErr << 29);
         }
         /// <summary>
         /// Takes the first two characters of each space-separated token as a hex byte, so "01 A2
@@ -770,7 +770,7 @@ namespace QuaneRo.Pages
                 ZCAN_TransmitFD_Data can_data = new ZCAN_TransmitFD_Data();
                 // All chunks of a file use the same ID 1280 (0x500). The frame type combo index (0
                 // standard, 1 extended) becomes the extended flag.
-                can_data.frame.can_id = MakeCanId((uint)id, frametype, 0, 0);
+                can_data.frame.can_id = MakeCanId(id, frametype, 0, 0);
                 // The buffer is always CANFD_MAX_DLEN bytes, while len carries the real chunk
                 // size. Chunks never exceed 64 bytes, so CopyDataBinary stays inside the buffer.
                 can_data.frame.data = new Byte[CANFD_MAX_DLEN];
@@ -808,7 +808,7 @@ namespace QuaneRo.Pages
                     bw.Write(data);
 
                     ZCAN_TransmitFD_Data can_data = new ZCAN_TransmitFD_Data();
-                    can_data.frame.can_id = MakeCanId((uint)id, frametype, 0, 0);
+                    can_data.frame.can_id = MakeCanId(id, frametype, 0, 0);
                     can_data.frame.data = new Byte[CANFD_MAX_DLEN];
                     can_data.frame.len = (byte)CopyDataBinary(data, ref can_data.frame.data);
                     can_data.transmit_type = (uint)sendtype;
@@ -839,7 +839,7 @@ namespace QuaneRo.Pages
                     bw.Write(data);
 
                     ZCAN_TransmitFD_Data can_data = new ZCAN_TransmitFD_Data();
-                    can_data.frame.can_id = MakeCanId((uint)id, frametype, 0, 0);
+                    can_data.frame.can_id = MakeCanId(id, frametype, 0, 0);
                     can_data.frame.data = new Byte[CANFD_MAX_DLEN];
                     can_data.frame.len = (byte)CopyDataBinary(data, ref can_data.frame.data);
                     can_data.transmit_type = (uint)sendtype;
@@ -883,7 +883,7 @@ namespace QuaneRo.Pages
                 string data = str;
 
                 ZCAN_TransmitFD_Data can_data = new ZCAN_TransmitFD_Data();
-                can_data.frame.can_id = MakeCanId((uint)id, frametype, 0, 0);
+                can_data.frame.can_id = MakeCanId(id, frametype, 0, 0);
                 can_data.frame.data = new Byte[CANFD_MAX_DLEN];
                 can_data.frame.len = (byte)CopyData(data, ref can_data.frame.data);
                 can_data.transmit_type = (uint)sendtype;
@@ -912,7 +912,7 @@ namespace QuaneRo.Pages
                     string data = str.Substring(CANFD_MAX_DLEN * i, CANFD_MAX_DLEN);
 
                     ZCAN_TransmitFD_Data can_data = new ZCAN_TransmitFD_Data();
-                    can_data.frame.can_id = MakeCanId((uint)id, frametype, 0, 0);
+                    can_data.frame.can_id = MakeCanId(id, frametype, 0, 0);
                     can_data.frame.data = new Byte[CANFD_MAX_DLEN];
                     can_data.frame.len = (byte)CopyData(data, ref can_data.frame.data);
                     can_data.transmit_type = (uint)sendtype;
@@ -944,7 +944,7 @@ namespace QuaneRo.Pages
                     string data = str.Substring(CANFD_MAX_DLEN * i, str.Length % CANFD_MAX_DLEN);
 
                     ZCAN_TransmitFD_Data can_data = new ZCAN_TransmitFD_Data();
-                    can_data.frame.can_id = MakeCanId((uint)id, frametype, 0, 0);
+                    can_data.frame.can_id = MakeCanId(id, frametype, 0, 0);
                     can_data.frame.data = new Byte[CANFD_MAX_DLEN];
                     can_data.frame.len = (byte)CopyData(data, ref can_data.frame.data);
                     can_data.transmit_type = (uint)sendtype;

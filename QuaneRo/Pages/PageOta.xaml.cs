@@ -110,8 +110,7 @@ namespace QuaneRo.Pages
 
         private void LoadConfig()
         {
-            string tempstring = string.Empty;
-            tempstring = myfile.ReadConfig("OtaConfig.ini");
+            string tempstring = myfile.ReadConfig("OtaConfig.ini");
             if (!string.IsNullOrEmpty(tempstring))
             {
                 // The trailing CRLF leaves an empty last element, so a complete file splits into
