@@ -54,11 +54,6 @@ namespace QuaneRo.Pages
             Head=new byte[2] { 0xA8, 0x8A };
             Id=0;
             Crc=0;
-           
-            Id=0;
-            Crc=0;
-          
-           
         }
     }
 }
