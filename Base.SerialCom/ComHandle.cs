@@ -348,7 +348,7 @@ namespace Base.SerialCom
                 // Text lines with this header and a CR LF ending are written to the day's Gps CSV,
                 // without the header and without the ending.
                 byte[] headerGps = new byte[] { 0x23, 0x6E, 0x61, 0x76, 0x67, 0x70, 0x73, 0x2c }; //#navgps,
-                byte[] endSir = new byte[] { 0x0d, 0x0a };   //  \r\n
+                byte[] endStr = new byte[] { 0x0d, 0x0a };   //  \r\n
                 int intNavStart = -1; //头部指定开始位置
                 int intNavEnd = -1;  //尾部指令结束位置
                 // Needs more than 20 buffered bytes before it tries a line. A shorter complete
@@ -356,9 +356,9 @@ namespace Base.SerialCom
                 while (BufList.Count > 20)
                 {
                     intNavStart = Safe.ByteIndexOf(BufList.ToArray(), headerGps, 0);
-                    intNavEnd = Safe.ByteIndexOf(BufList.ToArray(), endSir, intNavStart);
+                    intNavEnd = Safe.ByteIndexOf(BufList.ToArray(), endStr, intNavStart);
                     int navFrame = intNavEnd - intNavStart;
-                    if (intNavStart == -1 || intNavEnd == -1 || navFrame == 0 || intNavStart + navFrame + endSir.Length > BufList.Count)
+                    if (intNavStart == -1 || intNavEnd == -1 || navFrame == 0 || intNavStart + navFrame + endStr.Length > BufList.Count)
                     {
                         break;
                     }
@@ -384,22 +384,22 @@ namespace Base.SerialCom
                     // Encoding.Default is the system ANSI code page, so the text depends on the
                     // machine's regional settings.
                     string resData = Encoding.Default.GetString(navData.ToArray());
-                    BufList.RemoveRange(intNavStart, navFrame + endSir.Length);
+                    BufList.RemoveRange(intNavStart, navFrame + endStr.Length);
                     // The file name carries the current date, so a new file starts each day.
                     FH.WriteTxt(resData, "Gps" + DateTime.Now.ToString("yyyyMMdd") + ".csv", 2);
                 }
 
                 // The same line extraction for the imugps header, written to the day's ImuGps CSV.
                 byte[] imuheaderGps = new byte[] { 0x23, 0x69, 0x6d, 0x75, 0x67, 0x70, 0x73, 0x2c }; //#imugps,
-                byte[] imuendSir = new byte[] { 0x0d, 0x0a };   //  \r\n
+                byte[] imuendStr = new byte[] { 0x0d, 0x0a };   //  \r\n
                 int imuintNavStart = -1; //头部指定开始位置
                 int imuintNavEnd = -1;  //尾部指令结束位置
                 while (BufList.Count > 20)
                 {
                     imuintNavStart = Safe.ByteIndexOf(BufList.ToArray(), imuheaderGps, 0);
-                    imuintNavEnd = Safe.ByteIndexOf(BufList.ToArray(), imuendSir, imuintNavStart);
+                    imuintNavEnd = Safe.ByteIndexOf(BufList.ToArray(), imuendStr, imuintNavStart);
                     int navFrame = imuintNavEnd - imuintNavStart;
-                    if (imuintNavStart == -1 || imuintNavEnd == -1 || navFrame == 0 || imuintNavStart + navFrame + imuendSir.Length > BufList.Count)
+                    if (imuintNavStart == -1 || imuintNavEnd == -1 || navFrame == 0 || imuintNavStart + navFrame + imuendStr.Length > BufList.Count)
                     {
                         break;
                     }
@@ -417,7 +417,7 @@ namespace Base.SerialCom
                         }
                     }
                     string resData = Encoding.Default.GetString(navData.ToArray());
-                    BufList.RemoveRange(imuintNavStart, navFrame + imuendSir.Length);
+                    BufList.RemoveRange(imuintNavStart, navFrame + imuendStr.Length);
                     FH.WriteTxt(resData, "ImuGps" + DateTime.Now.ToString("yyyyMMdd") + ".csv", 3);
                 }
             }
@@ -508,15 +508,15 @@ namespace Base.SerialCom
                     }
                 }
                 byte[] headerGps = new byte[] { 0x23, 0x6E, 0x61, 0x76, 0x67, 0x70, 0x73, 0x2c }; //#navgps,
-                byte[] endSir = new byte[] { 0x0d, 0x0a };   //  \r\n
+                byte[] endStr = new byte[] { 0x0d, 0x0a };   //  \r\n
                 int intNavStart = -1; //头部指定开始位置
                 int intNavEnd = -1;  //尾部指令结束位置
                 while (BufList.Count > 20)
                 {
                     intNavStart = Safe.ByteIndexOf(BufList.ToArray(), headerGps, 0);
-                    intNavEnd = Safe.ByteIndexOf(BufList.ToArray(), endSir, intNavStart);
+                    intNavEnd = Safe.ByteIndexOf(BufList.ToArray(), endStr, intNavStart);
                     int navFrame = intNavEnd - intNavStart;
-                    if (intNavStart == -1 || intNavEnd == -1 || navFrame == 0 || intNavStart + navFrame + endSir.Length > BufList.Count)
+                    if (intNavStart == -1 || intNavEnd == -1 || navFrame == 0 || intNavStart + navFrame + endStr.Length > BufList.Count)
                     {
                         break;
                     }
@@ -534,20 +534,20 @@ namespace Base.SerialCom
                         }
                     }
                     string resData = Encoding.Default.GetString(navData.ToArray());
-                    BufList.RemoveRange(intNavStart, navFrame + endSir.Length);
+                    BufList.RemoveRange(intNavStart, navFrame + endStr.Length);
                     FH.WriteTxt(resData, "Gps" + DateTime.Now.ToString("yyyyMMdd") + ".csv", 2);
                 }
 
                 byte[] imuheaderGps = new byte[] { 0x23, 0x69, 0x6d, 0x75, 0x67, 0x70, 0x73, 0x2c }; //#imugps,
-                byte[] imuendSir = new byte[] { 0x0d, 0x0a };   //  \r\n
+                byte[] imuendStr = new byte[] { 0x0d, 0x0a };   //  \r\n
                 int imuintNavStart = -1; //头部指定开始位置
                 int imuintNavEnd = -1;  //尾部指令结束位置
                 while (BufList.Count > 20)
                 {
                     imuintNavStart = Safe.ByteIndexOf(BufList.ToArray(), imuheaderGps, 0);
-                    imuintNavEnd = Safe.ByteIndexOf(BufList.ToArray(), imuendSir, imuintNavStart);
+                    imuintNavEnd = Safe.ByteIndexOf(BufList.ToArray(), imuendStr, imuintNavStart);
                     int navFrame = imuintNavEnd - imuintNavStart;
-                    if (imuintNavStart == -1 || imuintNavEnd == -1 || navFrame == 0 || imuintNavStart + navFrame + imuendSir.Length > BufList.Count)
+                    if (imuintNavStart == -1 || imuintNavEnd == -1 || navFrame == 0 || imuintNavStart + navFrame + imuendStr.Length > BufList.Count)
                     {
                         break;
                     }
@@ -565,7 +565,7 @@ namespace Base.SerialCom
                         }
                     }
                     string resData = Encoding.Default.GetString(navData.ToArray());
-                    BufList.RemoveRange(imuintNavStart, navFrame + imuendSir.Length);
+                    BufList.RemoveRange(imuintNavStart, navFrame + imuendStr.Length);
                     FH.WriteTxt(resData, "ImuGps" + DateTime.Now.ToString("yyyyMMdd") + ".csv", 3);
                 }
             }
