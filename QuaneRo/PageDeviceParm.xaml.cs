@@ -1543,9 +1543,9 @@ namespace QuaneRo
                     {
                         string[] split = strRevData.Split(' ');
                         split = split[1].Split(',');
-                        // The whole reply, head included, goes to RedRecv, which takes the device
+                        // The whole reply, head included, goes to ReadRecv, which takes the device
                         // type from after the space in the first comma field.
-                        RedRecv(strRevData);
+                        ReadRecv(strRevData);
                     }
                     break;
 
@@ -2073,7 +2073,7 @@ namespace QuaneRo
         /// exactly 59 comma-separated fields. Any other count is ignored without a message, and the
         /// method returns true either way.
         /// </summary>
-        public bool RedRecv(string strRecv)
+        public bool ReadRecv(string strRecv)
         {
             string[] spl = strRecv.Split(',');
             int Count = spl.Length;
