@@ -71,16 +71,16 @@ namespace QuaneRo.GIS
         /// </summary>
         public bool Delete()
         {
-            bool boadd = false;
+            bool removed = false;
             try
             {
                 if (Parent != null)
                 {
                     // List.Remove matches the first equal entry, by reference unless Equals is
                     // overridden.
-                    boadd = Parent.Remove(this);
+                    removed = Parent.Remove(this);
                 }
-                return boadd;
+                return removed;
             }
             catch (Exception)
             {
